@@ -1,0 +1,40 @@
+using AppControlloBiglietti.Service;
+using Prism.Commands;
+using Prism.Mvvm;
+using Prism.Navigation;
+using System.Threading.Tasks;
+
+namespace AppControlloBiglietti.ViewModels
+{
+    /// <summary>
+    /// Page shown after the email is sent; its only action returns to the navigation root.
+    /// </summary>
+    public class EmailInviataCorrettamenteViewModel : BindableBase
+    {
+        private readonly INavigationService navigationService;
+        private IApplicationContext applicationContext;
+
+        public DelegateCommand CommandTornaRapportino { get; private set; }
+
+        public EmailInviataCorrettamenteViewModel(INavigationService navigationService, IApplicationContext applicationContext)
+        {
+            this.navigationService = navigationService;
+            this.applicationContext = applicationContext;
+
+            CommandTornaRapportino = new DelegateCommand(async () => await OnTornaRapportino());
+        }
+
+        private async Task OnTornaRapportino()
+        {
+            await navigationService.GoBackToRootAsync();
+        }
+
+        /// <summary>
+        /// Not called by Prism, since the class does not implement a navigation interface.
+        /// </summary>
+        public void OnNavigatedFrom(INavigationParameters parameters)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,18 @@
+namespace AppControlloBiglietti.Shared.Configurazione
+{
+    /// <summary>
+    /// Back-office roles. Values are implicit by position, so only append new members.
+    /// </summary>
+    public enum RuoliUtente
+    {
+        GestoreSistema,
+        Amministratore,
+        Commerciale,
+        AddettoMovimento,
+        Direttore,
+        Contabile,
+        AddettoAgenzia,
+        Tester,
+        GestoreControlloMulte
+    }
+}
