@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppControlloBiglietti.Shared.AppControlli;
 
 namespace AppControlloBiglietti.Models
 {

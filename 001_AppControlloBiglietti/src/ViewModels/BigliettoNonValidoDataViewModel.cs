@@ -267,7 +267,7 @@ namespace AppControlloBiglietti.ViewModels
                     ControllatoDa = biglietto.Controllore;
                     // Any outcome other than Ok is shown as "Non Valido", including values other
                     // than the negative one.
-                    EsitoControlloControllore = biglietto.EsitoControlloControllore == Shared.Controllo.EsitoControllo.Ok ? "Valido" : "Non Valido";
+                    EsitoControlloControllore = biglietto.EsitoControlloControllore == Shared.Controllo.EsitoControllo.Valido ? "Valido" : "Non Valido";
                     MotivazioniNonValidoControlloControllore = biglietto.MotivazioniNonValidoControlloControllore.ToMessage();
                 }
 

@@ -278,7 +278,7 @@ namespace AppControlloBiglietti.ViewModels
             NavigationParameters parameters = new NavigationParameters();
             parameters.Add("titolo", "Validità confermata correttamente");
             Biglietto.DataControlloBiglietto = applicationContext.GetNowRomeTime();
-            Biglietto.EsitoControlloControllore = EsitoControllo.Ok;
+            Biglietto.EsitoControlloControllore = EsitoControllo.Valido;
             // Explicitly false, so a ticket that was stamped earlier is recorded here as not
             // stamped.
             Biglietto.Obliterato = false;
@@ -302,7 +302,7 @@ namespace AppControlloBiglietti.ViewModels
             NavigationParameters parameters = new NavigationParameters();
             parameters.Add("titolo", "Obliterato correttamente");
             Biglietto.DataControlloBiglietto = applicationContext.GetNowRomeTime();
-            Biglietto.EsitoControlloControllore = EsitoControllo.Ok;
+            Biglietto.EsitoControlloControllore = EsitoControllo.Valido;
             Biglietto.Obliterato = true;
             await applicationContext.CreaOAggiornaRapportino(new Rapporto
             {
@@ -384,7 +384,7 @@ namespace AppControlloBiglietti.ViewModels
                     ControllatoDaVisible = true;
                     EsitoControlloVisible = true;
                     ControllatoDa = biglietto.Controllore;
-                    EsitoControlloControllore = biglietto.EsitoControlloControllore == Shared.Controllo.EsitoControllo.Ok ? "VALIDO" : "NON VALIDO";
+                    EsitoControlloControllore = biglietto.EsitoControlloControllore == Shared.Controllo.EsitoControllo.Valido ? "VALIDO" : "NON VALIDO";
                     MotivazioniNonValidoControlloControllore = biglietto.MotivazioniNonValidoControlloControllore.ToMessage();
                 }
 

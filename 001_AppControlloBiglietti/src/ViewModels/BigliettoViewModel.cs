@@ -305,7 +305,7 @@ namespace AppControlloBiglietti.ViewModels
             Sessione = await applicationContext.GetSessioneCorrente();
             // A Manovratore goes straight to ticket checking after saving. Other roles continue to
             // the town and hamlet step.
-            if (Utente.Ruolo == RuoliUtenteApp.Manovratore)
+            if (Utente.Ruolo == RuoliUtenteApp.Autista)
             {
                 await navigationService.NavigateAsync("ControlloBiglietto");
             } else
@@ -343,7 +343,7 @@ namespace AppControlloBiglietti.ViewModels
             if (Aziende.Count > 0) 
                 AziendaSelezionata = Aziende.First();
             
-            if(Aziende.Count > 1 && Utente?.Ruolo == RuoliUtenteApp.Manovratore)
+            if(Aziende.Count > 1 && Utente?.Ruolo == RuoliUtenteApp.Autista)
                 IsEnabledSelezionaAzienda = true;
             StepBottoneControllo = true;
         }
@@ -379,11 +379,11 @@ namespace AppControlloBiglietti.ViewModels
             if (Utente == null) return;
             // The date can be changed only while the session has no tickets, or always for a
             // Manovratore.
-            EnableData = !Sessione.Biglietti.Any() || utente.Ruolo == RuoliUtenteApp.Manovratore;
+            EnableData = !Sessione.Biglietti.Any() || utente.Ruolo == RuoliUtenteApp.Autista;
 
             // A Manovratore never carries a session over from an earlier day. It is ended and a
             // fresh session starting now replaces it, and the picker shows its start.
-            if (utente.Ruolo == RuoliUtenteApp.Manovratore && Sessione.Inizio.Date != DateTime.Today)
+            if (utente.Ruolo == RuoliUtenteApp.Autista && Sessione.Inizio.Date != DateTime.Today)
             {
                 await applicationContext.TerminaSessione();
                 await CreaSessionePerNuovoUtente();

@@ -165,7 +165,7 @@ namespace AppControlloBiglietti.ViewModels
             // The lowercase field and the property refer to the same object, so this is the same
             // as setting Biglietto.BigliettoValido.
             biglietto.BigliettoValido = false;
-            Biglietto.EsitoControlloControllore = Shared.Controllo.EsitoControllo.NON_VALIDO; 
+            Biglietto.EsitoControlloControllore = Shared.Controllo.EsitoControllo.NonValido; 
             
             await applicationContext.CreaOAggiornaRapportino(new Rapporto { Data = Biglietto.DataControlloBiglietto.Date });
             await applicationContext.AggiungiBigliettoASessione(Biglietto);
@@ -197,7 +197,7 @@ namespace AppControlloBiglietti.ViewModels
                 Biglietto.Motivazione = "Azienda Non Valida";
                 // A new reason flag must also be cleared in every other handler, or two reasons
                 // could be selected at once while only the last one is saved.
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.AZIENDANONVALIDA;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.AziendaNonValida;
             }
         }
         private void OnAccettatoABordo()
@@ -216,7 +216,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Accettato A Bordo";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.ACCETTABORDO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.AccettatoABordo;
             }
         }
         private void OnAltro()
@@ -235,7 +235,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Altro";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.ALTRO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.Altro;
             }
         }
 
@@ -255,7 +255,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Contraffatto";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.CONTRAFFATTO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.BigliettoContraffato;
             }
         }
 
@@ -277,7 +277,7 @@ namespace AppControlloBiglietti.ViewModels
                 Biglietto.Motivazione = "Utilizzato";
                 // The display text says "Utilizzato" but the stored code is VIDIMATO; both are
                 // used as they stand.
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.VIDIMATO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.BigliettoGiaUtilizzato;
             }
         }
 
@@ -297,7 +297,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Tessera non valida";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.TESSERANONVALIDA;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.TesseraNonValida;
             }
         }
 
@@ -317,7 +317,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Percorso non valido";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.PERCORSO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.PercorsoNonValido;
             }
         }
 
@@ -339,7 +339,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Data e ora non valida";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.DATAEORA;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.DataOraNonValida;
             }
         }
 
@@ -361,7 +361,7 @@ namespace AppControlloBiglietti.ViewModels
                 // The stored text differs from the flag name; reports receive this text as
                 // written.
                 Biglietto.Motivazione = "Abbonamento segnalato";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.ABBONAMENTONONVALIDO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.AbbonamentoNonValido;
             }
         }
 
@@ -381,7 +381,7 @@ namespace AppControlloBiglietti.ViewModels
                 Altro = false;
                 AbbonamentoNonValido = false;
                 Biglietto.Motivazione = "Abbonamento non valido, corse terminate";
-                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.ABBONAMENTOTERMINATO;
+                biglietto.Validita = Shared.Controllo.MotivazioniNonValido.CorseTerminate;
             }
         }
 

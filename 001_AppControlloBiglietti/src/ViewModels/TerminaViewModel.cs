@@ -62,7 +62,7 @@ namespace AppControlloBiglietti.ViewModels
 
             // Users with the Vendite role close the session right away and are never asked for the
             // alighting stop.
-            if (utente.Ruolo == RuoliUtenteApp.Vendite)
+            if (utente.Ruolo == RuoliUtenteApp.ControlloreEsterno)
             {
                 await applicationContext.TerminaSessione();
                 MessagingCenter.Send("Termina", "ChangePage", nameof(Views.Biglietto));

@@ -1,3 +1,6 @@
+using System.Timers;
+using AppControlloBiglietti.Controls;
+using AppControlloBiglietti.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -21,7 +21,7 @@ namespace AppControlloBiglietti.Views
             var context = BindingContext as DettaglioRapportinoViewModel;
             // The sender is the tapped StackLayout, whose BindingContext is the ticket item from
             // CodiciBiglietti; the CommandParameter is not read here.
-            Biglietto biglietto = (Biglietto)((StackLayout)sender).BindingContext;
+            Models.Biglietto biglietto = (Models.Biglietto)((StackLayout)sender).BindingContext;
             context.OnBigliettoSelezionato(biglietto);
         }
 

@@ -15,6 +15,7 @@ namespace AppControlloBiglietti.Shared.Controllo
         AziendaNonValida = 7,
         Altro = 5,
         CorseTerminate = 8,
-        AbbonamentoNonValido = 9
+        AbbonamentoNonValido = 9,
+        NonTrovato = 10
     }
 }

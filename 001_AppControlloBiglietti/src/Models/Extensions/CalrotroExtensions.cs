@@ -1,7 +1,5 @@
 using AppControlloBiglietti.Shared.Configurazione;
 using AppControlloBiglietti.Shared.Controllo;
-using AppControlloBiglietti.Shared.Generico;
-using AppControlloBiglietti.Shared.Sample;
 using System;
 using System.Net.WebSockets;
 
@@ -305,13 +303,13 @@ namespace AppControlloBiglietti.Models.Extensions
                 return "";
             switch (validita)
             {
-                case MotivazioniNonValido.TitoloContraffatto:
+                case MotivazioniNonValido.BigliettoContraffato:
                     return "Titolo contraffatto";
-                case MotivazioniNonValido.DataNonValida:
+                case MotivazioniNonValido.DataOraNonValida:
                     return "Data non valida";
                 case MotivazioniNonValido.PercorsoNonValido:
                     return "Percorso non valido";
-                case MotivazioniNonValido.TitoloGiàUtilizzato:
+                case MotivazioniNonValido.BigliettoGiaUtilizzato:
                     return "Biglietto già utilizzato";
                 case MotivazioniNonValido.TesseraNonValida:
                     return "Tessera non valida";
@@ -321,7 +319,7 @@ namespace AppControlloBiglietti.Models.Extensions
                     return "Accettato a Bordo";
                 case MotivazioniNonValido.AziendaNonValida:
                     return "Azienda non Valida";
-                case MotivazioniNonValido.BigliettoSegnalato:
+                case MotivazioniNonValido.AbbonamentoNonValido:
                     return "Titolo Segnalato";
                 case MotivazioniNonValido.CorseTerminate:
                     return "Corse Terminate";

@@ -1,6 +1,7 @@
 using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Models;
 using AppControlloBiglietti.Models.Dto;
+using AppControlloBiglietti.Shared.AppControlli;
 using AppControlloBiglietti.Service.Imp;
 using System;
 using System.Collections.Generic;

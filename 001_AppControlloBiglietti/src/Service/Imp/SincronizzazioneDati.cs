@@ -1,5 +1,6 @@
 using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Models;
+using AppControlloBiglietti.Models.Dto;
 using AppControlloBiglietti.Shared.Controllo;
 using System;
 using System.Collections.Generic;
@@ -26,7 +27,7 @@ namespace AppControlloBiglietti.Service.Imp
 
         public async Task<bool> SincronizzaSessioni()
         {
-            List<Sessione> sessioni = await datiLocali.GetSessioniNonSincronizzate();
+            List<SessioneDTO> sessioni = await datiLocali.GetSessioniNonSincronizzate();
 
             return true;
         }
@@ -244,7 +245,7 @@ namespace AppControlloBiglietti.Service.Imp
                                 ConnettoreId = biglietto.IdConnettore,
                                 BigliettoId = biglietto.Id,
                                 DataControllo = biglietto.DataControlloBiglietto,
-                                Esito = biglietto.EsitoControlloControllore ?? (biglietto.Validita != null ? EsitoControllo.Positivo : EsitoControllo.Negativo),
+                                Esito = biglietto.EsitoControlloControllore ?? (biglietto.Validita != null ? EsitoControllo.Valido : EsitoControllo.NonValido),
                                 Obliterato = biglietto.Obliterato,
                                 MotivazioneNonValido = biglietto.Validita,
                                 UtenteId = UtenteId,

@@ -254,6 +254,26 @@ namespace AppControlloBiglietti.Service.Mock
             }
         }
 
+        public async Task<List<Polo>> EstraiPoli()
+        {
+            List<Polo> poli = new List<Polo>();
+            using (HttpClient httpClient = GetHttpClient())
+            {
+                string uri = parametriApplicazione.GetApiBaseAddress() + "api/Poli";
+                var psp = await httpClient.GetAsync(uri);
+                if (psp.IsSuccessStatusCode)
+                {
+                    var framenti = await psp.Content.ReadFromJsonAsync<List<DatiPolo>>();
+                    foreach (var f in framenti)
+                    {
+                        poli.Add(new Polo { Id = f.Id, Descrizione = f.Denominazione, IdAzienda = f.AziendaId });
+                    }
+                    return poli;
+                }
+                return null;
+            }
+        }
+
         public async Task<ObservableCollection<DettaglioOccupazionePosti>> GetOccupazione(DateTime date, int idLinea, int idCorsa)
         {
             // The short delay stands in for network latency. The same fixed sample rows come back

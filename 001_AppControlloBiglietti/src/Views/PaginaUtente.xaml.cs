@@ -1,0 +1,19 @@
+using AppControlloBiglietti.Controls;
+using Xamarin.Forms.Xaml;
+
+namespace AppControlloBiglietti.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PaginaUtente : CalrotroContentPage
+    {
+        /// <summary>
+        /// Shows the logged-in user; the view model is autowired from the XAML. The user icon
+        /// inherited from CalrotroContentPage is removed: this page would only open itself again.
+        /// </summary>
+        public PaginaUtente()
+        {
+            InitializeComponent();
+            ToolbarItems.Clear();
+        }
+    }
+}
