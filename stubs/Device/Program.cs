@@ -23,7 +23,11 @@ namespace Dispositivo
                     continue;
                 }
                 Console.WriteLine("> " + riga.Trim());
-                Console.WriteLine(telefono.Esegui(riga));
+                var schermo = telefono.Esegui(riga);
+                if (!telefono.Spento)
+                {
+                    Console.WriteLine(schermo);
+                }
             }
             return 0;
         }

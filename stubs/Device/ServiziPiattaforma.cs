@@ -44,8 +44,23 @@ namespace Dispositivo
             return new TickerTelefono(coda);
         }
 
+        /// <summary>
+        /// The app package's assemblies (every one beside the program), loaded now if they were not: XAML
+        /// looks in them for the XmlnsDefinition of each XML namespace before any code of theirs has run.
+        /// </summary>
         public Assembly[] GetAssemblies()
         {
+            foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                try
+                {
+                    Assembly.Load(AssemblyName.GetAssemblyName(file));
+                }
+                catch (Exception)
+                {
+                    // Not a .NET assembly, or one this program can't load: it holds nothing for XAML.
+                }
+            }
             return AppDomain.CurrentDomain.GetAssemblies();
         }
 

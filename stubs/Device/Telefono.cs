@@ -42,6 +42,7 @@ namespace Dispositivo
                 Applicazione.SendStart();
             });
             AttendiInattivita();
+            Piattaforma.Coda.Esegui(() => ultimoSchermo = new Videata(catenaVisibile));
         }
 
         public Application Applicazione { get; private set; }

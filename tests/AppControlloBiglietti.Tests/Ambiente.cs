@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using AppControlloBiglietti.Data;
+using Dispositivo;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+// Xamarin.Forms, the app's database and its services are process-wide: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AppControlloBiglietti.Tests
+{
+    /// <summary>
+    /// One ApiServer stand-in on a free loopback port (with a copy of its data file) and one fresh
+    /// database folder for the whole test run, and the phone that starts App against them.
+    /// </summary>
+    public static class Ambiente
+    {
+        static readonly Lazy<WebApplication> server = new Lazy<WebApplication>(() =>
+            ApiServer.ServerApi.Avvia("http://127.0.0.1:0", PercorsoDati));
+
+        public static string Cartella { get; private set; }
+        public static string PercorsoDati => Path.Combine(Cartella, "dati.json");
+        public static WebApplication Server => server.Value;
+        public static string Indirizzo => Server.Urls.First() + "/";
+
+        /// <summary>
+        /// The database path is read each time a repository opens it: it must be set before any test runs.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Prepara()
+        {
+            Cartella = Directory.CreateTempSubdirectory("controllobiglietti-").FullName;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Cartella);
+            File.Copy(Path.Combine(CartellaSorgenti(), "..", "..", "stubs", "ApiServer", "dati.json"), PercorsoDati);
+        }
+
+        private static string CartellaSorgenti([CallerFilePath] string file = "") => Path.GetDirectoryName(file);
+
+        /// <summary>
+        /// Empties the app's database, as on a phone where the app was just installed.
+        /// </summary>
+        public static void Ripulisci()
+        {
+            using (var db = new SQLite.SQLiteConnection(Constants.DatabasePath))
+            {
+                foreach (var tabella in db.Query<Tabella>("SELECT name FROM sqlite_master WHERE type = 'table'"))
+                {
+                    db.Execute($"DELETE FROM \"{tabella.name}\"");
+                }
+            }
+        }
+
+        private class Tabella
+        {
+            public string name { get; set; }
+        }
+
+        /// <summary>
+        /// Starts App on the headless phone against the server; a clean database unless told otherwise.
+        /// </summary>
+        public static Telefono Avvia(bool pulito = true)
+        {
+            Environment.SetEnvironmentVariable("API_BASE_ADDRESS", Indirizzo);
+            Piattaforma.Inizializza();
+            if (pulito)
+            {
+                Ripulisci();
+            }
+            return new Telefono();
+        }
+
+        /// <summary>
+        /// A clean start, then the login form filled in and Accedi tapped.
+        /// </summary>
+        public static Telefono Accedi(string utente = "controllore", string password = "Controllo1")
+        {
+            Telefono telefono = Avvia();
+            telefono.Scrivi("Nome Utente", utente);
+            telefono.Scrivi("Password", password);
+            telefono.Tocca("Accedi");
+            return telefono;
+        }
+
+        /// <summary>
+        /// Runs a command on the first element whose screen line holds the text, and gives the new screen.
+        /// </summary>
+        public static string Su(this Telefono telefono, string comando, string testo, string valore = null)
+        {
+            telefono.Schermo();
+            Voce voce = telefono.Voci.FirstOrDefault(v => v.Riga.Contains(testo));
+            Assert.True(voce != null, $"'{testo}' is not on the screen:\n{telefono.Schermo()}");
+            return telefono.Esegui($"{comando} {voce.Numero}" + (valore == null ? "" : " " + valore));
+        }
+
+        public static string Tocca(this Telefono telefono, string testo) => telefono.Su("tap", testo);
+        public static string Scrivi(this Telefono telefono, string testo, string valore) => telefono.Su("type", testo, valore);
+        public static string Scegli(this Telefono telefono, string testo, string valore) => telefono.Su("pick", testo, valore);
+    }
+}
