@@ -409,7 +409,8 @@ namespace AppControlloBiglietti.Service.Imp
 
             var sessioni = await repositorySessioni.GetAsync();
 
-            sessioni = sessioni.Where((sessione) => sessione.Inizio.Date == rapportino.Data.Date && sessione.UtenteId == utenteId).ToList();
+            // The session opened empty after a closing has no company yet and is left out.
+            sessioni = sessioni.Where((sessione) => sessione.Inizio.Date == rapportino.Data.Date && sessione.UtenteId == utenteId && sessione.AziendaId > 0).ToList();
             var listaRapportini = new List<RapportinoDTO>();
             // Grouping by AziendaId splits the day's sessions into one summary per operator.
             foreach (var sessioniAzienda in sessioni.GroupBy((o) => o.AziendaId).Select(p => p.ToList()))
@@ -418,8 +419,8 @@ namespace AppControlloBiglietti.Service.Imp
                 var ListaBigliettiValidi = new List<Biglietto>();
                 var ListaBigliettiNonValidi = new List<Biglietto>();
                 var ListaBiglietti = new List<Biglietto>();
-                // First throws when no session in the group has an operator or the operator is not
-                // stored. GetRapportini catches this and drops that report.
+                // First throws when the operator is not stored. GetRapportini catches this and
+                // drops that report.
                 var azienda = aziende.First(o => o.Id == sessioniAzienda.First(s => s.AziendaId > 0)?.AziendaId);
                 foreach (var sessione in sessioniAzienda.OrderBy(o => o.Inizio))
                 {

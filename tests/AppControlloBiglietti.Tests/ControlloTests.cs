@@ -1,0 +1,149 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using AppControlloBiglietti.Models;
+using AppControlloBiglietti.Models.Dto;
+using AppControlloBiglietti.Service.Imp;
+using AppControlloBiglietti.Shared.Controllo;
+using AppControlloBiglietti.Views;
+using Dispositivo;
+using Xunit;
+
+namespace AppControlloBiglietti.Tests
+{
+    /// <summary>
+    /// Jobs 4 to 8: opening a session on the Titolo tab, scanning the README's demo tickets, confirming, stamping
+    /// and rejecting them. Checks are made only on B000000001 and A000000002 without stamping it (no ride is used).
+    /// </summary>
+    public class ControlloTests
+    {
+        const string B1 = "00000101001TVD#B0000000012401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+        const string A2 = "00000101001TVD#A0000000022401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030001234500200";
+        const string A3 = "00000101001TVD#A0000000032401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030006789000201";
+        const string B5 = "00000101001TVD#B0000000052401010000240101120000090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+        const string B99 = "00000101001TVD#B0000000992401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+
+        /// <summary>
+        /// Controllore: company (preselected) and Conferma, a town by three letters, its hamlet, then the
+        /// session's button opens the scanner.
+        /// </summary>
+        private static Telefono AlloScanner()
+        {
+            var telefono = Ambiente.Accedi();
+            telefono.Tocca("Conferma");
+            telefono.Scrivi("Comune di salita", "Cas");
+            telefono.Tocca("Castelvecchio");
+            telefono.Scrivi("Frazione di salita", "Bor");
+            telefono.Tocca("Borgo Alto");
+            telefono.Tocca("controllo]");
+            return telefono;
+        }
+
+        private static Task<SessioneDTO> Sessione(int utente) => new LocalDataService().GetSessioneCorrente(utente);
+
+        /// <summary>
+        /// The checks of a ticket the server recorded, from its data file.
+        /// </summary>
+        private static JsonElement[] ControlliSulServer(string numero)
+        {
+            using (var dati = JsonDocument.Parse(File.ReadAllText(Ambiente.PercorsoDati)))
+            {
+                return dati.RootElement.GetProperty("controlli").EnumerateArray()
+                    .Where(c => c.GetProperty("codiceBiglietto").GetString() == numero).Select(c => c.Clone()).ToArray();
+            }
+        }
+
+        [Fact]
+        public async Task Titolo_AziendaComuneFrazioneAprenoLoScanner_AutistaCiVaSubito()
+        {
+            var telefono = AlloScanner();
+            Assert.IsType<ControlloBiglietto>(telefono.PaginaVisibile);
+            SessioneDTO sessione = await Sessione(1);
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { sessione.Azienda.Id, sessione.ComuneDiSalita.Id, sessione.FrazioneDiSalita.Id });
+
+            var autista = Ambiente.Accedi("autista", "Guida1");
+            Assert.DoesNotContain("Comune di salita", autista.Tocca("Conferma"));
+            Assert.IsType<ControlloBiglietto>(autista.PaginaVisibile);
+        }
+
+        [Fact]
+        public void Scan_OgniBigliettoDemoApreLaPaginaGiusta()
+        {
+            var telefono = AlloScanner();
+            string schermo = telefono.Esegui("scan " + B1);
+            Assert.IsType<BigliettoValido>(telefono.PaginaVisibile);
+            foreach (string atteso in new[] { "B000000001", "Trasporti Valle Demo", "Castelvecchio Borgo Alto", "San Pietro al Mare Marina" })
+                Assert.Contains(atteso, schermo);
+
+            foreach (var (codice, motivo) in new[] { (B5, "DATA E ORA NON VALIDA"), (B99, "BIGLIETTO NON EMESSO"), (A3, "CORSE TERMINATE") })
+            {
+                telefono.Esegui("back");
+                Assert.IsType<ControlloBiglietto>(telefono.PaginaVisibile);
+                Assert.Contains(motivo, telefono.Esegui("scan " + codice));
+                Assert.IsType<BigliettoNonValidoData>(telefono.PaginaVisibile);
+            }
+
+            telefono.Esegui("back");
+            telefono.Esegui("scan 00000101001TVD#B000000001");
+            Assert.IsType<BigliettoNonValido>(telefono.PaginaVisibile);
+        }
+
+        [Fact]
+        public async Task SiEOblitera_SalvanoIlControlloNellaSessioneNelRapportinoESulServer()
+        {
+            int primaSulServer = ControlliSulServer("B000000001").Length;
+            var telefono = AlloScanner();
+            telefono.Esegui("scan " + B1);
+            Assert.Contains("Validità confermata correttamente", telefono.Tocca("LightButtonContainedEnabled"));
+            Assert.IsType<ControlloSalvato>(telefono.PaginaVisibile);
+            telefono.Tocca("altro biglietto");
+            telefono.Esegui("scan " + B1);
+            Assert.Contains("Obliterato correttamente", telefono.Tocca("ButtonOblitera"));
+
+            Assert.Equal(new[] { false, true }, (await Sessione(1)).Biglietti.Select(b => b.Obliterato));
+            RapportinoDTO rapportino = (await new LocalDataService().GetRapportini(null, 1)).Single();
+            Assert.Equal((2, 2), (rapportino.BigliettiControllati, rapportino.BigliettiValidi));
+            var sulServer = ControlliSulServer("B000000001").Skip(primaSulServer).ToArray();
+            Assert.Equal(new[] { true, true }, sulServer.Select(c => c.GetProperty("utenteId").GetInt32() == 1 && c.GetProperty("esito").GetInt32() == 0));
+
+            var autista = Ambiente.Accedi("autista", "Guida1");
+            autista.Tocca("Conferma");
+            string schermo = autista.Esegui("scan " + B1);
+            Assert.Contains("C001", schermo);
+            Assert.Contains("OBLITERATO", schermo.Replace("NON OBLITERATO", ""));
+        }
+
+        [Fact]
+        public async Task No_MotivazioneObbligatoria_SalvaIlControlloNonValido()
+        {
+            var telefono = AlloScanner();
+            telefono.Esegui("scan " + A2);
+            telefono.Tocca("iconano");
+            Assert.IsType<SelezionaMotivazione>(telefono.PaginaVisibile);
+            Assert.Contains("[Conferma] (disabled)", telefono.Schermo());
+            telefono.Tocca("Tessera non valida");
+            Assert.Contains("Controllo salvato", telefono.Tocca("Conferma"));
+            Assert.IsType<ControlloSalvato>(telefono.PaginaVisibile);
+
+            var salvato = (await Sessione(1)).Biglietti.Single();
+            Assert.Equal(("A000000002", false, MotivazioniNonValido.TesseraNonValida), (salvato.Numero, salvato.BigliettoValido, salvato.Validita.Value));
+            JsonElement sulServer = ControlliSulServer("A000000002").Last();
+            Assert.Equal((1, 1, (int)MotivazioniNonValido.TesseraNonValida), (sulServer.GetProperty("utenteId").GetInt32(),
+                sulServer.GetProperty("esito").GetInt32(), sulServer.GetProperty("motivazioneNonValido").GetInt32()));
+        }
+
+        [Fact]
+        public void ControllaAltroBiglietto_RiportaLoScannerCheLeggeAncora()
+        {
+            var autista = Ambiente.Accedi("autista", "Guida1");
+            autista.Tocca("Conferma");
+            autista.Esegui("scan " + B1);
+            autista.Tocca("LightButtonContainedEnabled");
+            autista.Tocca("Controlla un altro biglietto");
+            Assert.IsType<ControlloBiglietto>(autista.PaginaVisibile);
+            autista.Esegui("scan " + B1);
+            Assert.IsType<BigliettoValido>(autista.PaginaVisibile);
+        }
+    }
+}

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using AppControlloBiglietti.Data;
+using AppControlloBiglietti.Models;
+using AppControlloBiglietti.ViewModels;
+using AppControlloBiglietti.Views;
+using Dispositivo;
+using Xunit;
+
+namespace AppControlloBiglietti.Tests
+{
+    /// <summary>
+    /// Jobs 9 to 12: closing a session (Termina), the day's reports and their detail, e-mailing a report, seat
+    /// occupancy. Checks made: B000000001 confirmed valid (Sì, no stamping), B000000005 rejected for its date.
+    /// </summary>
+    public class RapportiniTests
+    {
+        const string B1 = "00000101001TVD#B0000000012401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+        const string B5 = "00000101001TVD#B0000000052401010000240101120000090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+
+        /// <summary>
+        /// A session boarding at Castelvecchio, then the scanner (no ticket yet).
+        /// </summary>
+        private static Telefono AlloScanner(string utente = "controllore", string password = "Controllo1")
+        {
+            var telefono = Ambiente.Accedi(utente, password);
+            telefono.Tocca("Conferma");
+            telefono.Scrivi("Comune di salita", "Cas");
+            telefono.Tocca("Castelvecchio");
+            telefono.Tocca("controllo]");
+            return telefono;
+        }
+
+        /// <summary>
+        /// B000000001 confirmed valid and, if asked, B000000005 rejected with "Data e ora non valida".
+        /// </summary>
+        private static Telefono ConBiglietti(bool ancheNonValido, string utente = "controllore", string password = "Controllo1")
+        {
+            var telefono = AlloScanner(utente, password);
+            telefono.Esegui("scan " + B1);
+            telefono.Tocca("LightButtonContainedEnabled");
+            if (ancheNonValido)
+            {
+                telefono.Tocca("altro biglietto");
+                telefono.Esegui("scan " + B5);
+                telefono.Tocca("Azioni");
+                telefono.Tocca("Data e ora non valida");
+                telefono.Tocca("Conferma");
+            }
+            return telefono;
+        }
+
+        /// <summary>
+        /// Termina tab, Sì, alighting town San Pietro al Mare, Fine Controllo.
+        /// </summary>
+        private static string Chiudi(Telefono telefono)
+        {
+            telefono.Esegui("tab Termina");
+            telefono.Tocca("LightButtonContainedEnabled");
+            Assert.IsType<SelezionaDiscesa>(telefono.PaginaVisibile);
+            telefono.Scrivi("Comune di discesa", "San");
+            telefono.Tocca("San Pietro al Mare");
+            return telefono.Tocca("Fine Controllo");
+        }
+
+        /// <summary>
+        /// The sessions that got a boarding town (the empty one opened after a closing has none).
+        /// </summary>
+        private static List<Sessione> SessioniConSalita()
+        {
+            using (var db = new SQLite.SQLiteConnection(Constants.DatabasePath))
+            {
+                return db.Table<Sessione>().Where(s => s.ComuneDiSalitaId > 0).ToList();
+            }
+        }
+
+        private static Xamarin.Forms.NavigationPage NavigationPageDi(Telefono telefono, int scheda) =>
+            (Xamarin.Forms.NavigationPage)telefono.PagineVisibili.OfType<MainTabbedPage>().Single().Children[scheda];
+
+        private static string[] PostaInUscita()
+        {
+            using (var dati = JsonDocument.Parse(File.ReadAllText(Ambiente.PercorsoDati)))
+            {
+                return dati.RootElement.GetProperty("postaInUscita").EnumerateArray().Select(r => r.GetString()).ToArray();
+            }
+        }
+
+        private static string PortaChiusa()
+        {
+            var ascolto = new TcpListener(IPAddress.Loopback, 0);
+            ascolto.Start();
+            int porta = ((IPEndPoint)ascolto.LocalEndpoint).Port;
+            ascolto.Stop();
+            return $"http://127.0.0.1:{porta}/";
+        }
+
+        private static string TitoloDiOggi => "Rapportino N. 1-" + DateTime.Today.ToString("yyyyMMdd");
+
+        [Fact]
+        public void Termina_AbilitataDalPrimoBiglietto_FineControlloChiudeESpegneLaScheda()
+        {
+            var telefono = AlloScanner();
+            Assert.Contains("Termina (disabled)", telefono.Schermo());
+            telefono.Esegui("scan " + B1);
+            Assert.Contains("| Termina |", telefono.Tocca("LightButtonContainedEnabled"));
+
+            string schermo = Chiudi(telefono);
+            Assert.IsType<Views.Biglietto>(telefono.PaginaVisibile);
+            Assert.Contains("Termina (disabled)", schermo);
+            Sessione chiusa = SessioniConSalita().Single();
+            Assert.Equal((false, 3), (chiusa.SessioneAvviata, chiusa.ComuneDiDiscesaId));
+        }
+
+        [Fact]
+        public void Termina_SessioneVuotaCancellata_EsternoChiudeSubito()
+        {
+            var telefono = AlloScanner();
+            Assert.Single(SessioniConSalita());
+            // Without tickets the tab stays disabled: its Sì is run as the tab would.
+            var termina = (Termina)NavigationPageDi(telefono, 3).RootPage;
+            Piattaforma.Coda.Esegui(() => ((TerminaViewModel)termina.BindingContext).CommandSi.Execute());
+            telefono.Schermo();
+            Assert.Empty(SessioniConSalita());
+
+            var esterno = ConBiglietti(false, "esterno", "Esterno1");
+            esterno.Esegui("tab Termina");
+            Assert.Contains("Termina (disabled)", esterno.Tocca("LightButtonContainedEnabled"));
+            Assert.IsType<Views.Biglietto>(esterno.PaginaVisibile);
+            Sessione chiusa = SessioniConSalita().Single();
+            Assert.Equal((false, 0), (chiusa.SessioneAvviata, chiusa.ComuneDiDiscesaId));
+        }
+
+        [Fact]
+        public void Rapportino_ConteggiDettaglioConCodiciNonValidi_CodiceApreIlBiglietto()
+        {
+            var telefono = ConBiglietti(true);
+            Chiudi(telefono);
+            telefono.Esegui("tab Rapportino");
+            string schermo = telefono.Esegui("refresh");
+            Assert.Contains(TitoloDiOggi, schermo);
+            Assert.Contains("TITOLI CONTROLLATI: | 2 | TITOLI VALIDI: | 1 | TITOLI NON VALIDI: | 1", schermo);
+
+            schermo = telefono.Tocca(TitoloDiOggi);
+            Assert.IsType<DettaglioRapportino>(telefono.PaginaVisibile);
+            Assert.Contains("Castelvecchio  - San Pietro al Mare", schermo);
+            Assert.Contains("B000000005", schermo);
+
+            var voci = telefono.Voci.ToList();
+            var codice = voci.Take(voci.FindIndex(v => v.Riga.Contains("B000000005"))).Last(v => v.Riga.Contains("Tap area"));
+            schermo = telefono.Esegui("tap " + codice.Numero);
+            Assert.IsType<DettaglioBiglietto>(telefono.PaginaVisibile);
+            Assert.Contains("Castelvecchio Borgo Alto", schermo);
+            Assert.Contains("Data non valida", schermo);
+        }
+
+        [Fact]
+        public void InvioEmail_SiLaMetteInUscita_ConServerSpentoNonInviata()
+        {
+            var telefono = ConBiglietti(false);
+            telefono.Esegui("tab Rapportino");
+            telefono.Esegui("refresh");
+            telefono.Tocca(TitoloDiOggi);
+            telefono.Tocca("Email.png");
+            int prima = PostaInUscita().Length;
+            Assert.Contains("EMAIL INVIATA CORRETTAMENTE", telefono.Tocca("LightButtonContainedEnabled"));
+            string[] posta = PostaInUscita();
+            Assert.Equal(prima + 1, posta.Length);
+            Assert.Contains(TitoloDiOggi, posta.Last());
+            Assert.Contains("MAIL INVIATE: | 1 |", telefono.Tocca("Torna a elenco rapportini"));
+
+            // The same phone started again, logged in, with the server's address on a closed port.
+            Environment.SetEnvironmentVariable("API_BASE_ADDRESS", PortaChiusa());
+            var spento = new Telefono();
+            spento.Esegui("tab Rapportino");
+            spento.Tocca(TitoloDiOggi);
+            spento.Tocca("Email.png");
+            Assert.Contains("EMAIL NON INVIATA", spento.Tocca("LightButtonContainedEnabled"));
+            Assert.IsType<EmailNonInviataCorrettamente>(spento.PaginaVisibile);
+            Assert.Equal(prima + 1, PostaInUscita().Length);
+            Assert.Contains("MAIL INVIATE: | 1 |", spento.Tocca("Torna a elenco rapportini"));
+        }
+
+        [Fact]
+        public void Posti_DataLineaCorsaConferma_MostraFermatePostiEPrenotazioniDelServer()
+        {
+            var telefono = Ambiente.Accedi();
+            telefono.Esegui("tab Posti");
+            telefono.Scegli("DatePicker", "03/06/2030");
+            telefono.Scrivi("Linea", "Cas");
+            telefono.Tocca("L001 - Castelvecchio");
+            telefono.Scrivi("Corsa", "Cas");
+            telefono.Tocca("C0730 - Castelvecchio 07:30");
+            string schermo = telefono.Tocca("Conferma");
+            Assert.IsType<CorsaSelezionata>(telefono.PaginaVisibile);
+            foreach (string riga in new[] { "Castelvecchio | Piazza Municipio 1 | POSTI | 50 | POSTI PRENOTATI | 15",
+                "Borgo Alto | Via Roma 12 | POSTI | 50 | POSTI PRENOTATI | 10", "San Pietro al Mare | Lungomare 3 | POSTI | 50 | POSTI PRENOTATI | 0" })
+            {
+                Assert.Contains(riga, schermo);
+            }
+        }
+    }
+}
