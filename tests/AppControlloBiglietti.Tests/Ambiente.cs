@@ -85,6 +85,31 @@ namespace AppControlloBiglietti.Tests
         }
 
         /// <summary>
+        /// The README's demo tickets used by the tests.
+        /// </summary>
+        public const string B1 = "00000101001TVD#B0000000012401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+        public const string A2 = "00000101001TVD#A0000000022401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030001234500200";
+        public const string A3 = "00000101001TVD#A0000000032401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030006789000201";
+        public const string B5 = "00000101001TVD#B0000000052401010000240101120000090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+        public const string B99 = "00000101001TVD#B0000000992401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
+
+        /// <summary>
+        /// Controllore (or the given user): company (preselected) and Conferma, a boarding town by three
+        /// letters, its hamlet, then the session's button opens the scanner.
+        /// </summary>
+        public static Telefono AlloScanner(string utente = "controllore", string password = "Controllo1")
+        {
+            Telefono telefono = Accedi(utente, password);
+            telefono.Tocca("Conferma");
+            telefono.Scrivi("Comune di salita", "Cas");
+            telefono.Tocca("Castelvecchio");
+            telefono.Scrivi("Frazione di salita", "Bor");
+            telefono.Tocca("Borgo Alto");
+            telefono.Tocca("controllo]");
+            return telefono;
+        }
+
+        /// <summary>
         /// Runs a command on the first element whose screen line holds the text, and gives the new screen.
         /// </summary>
         public static string Su(this Telefono telefono, string comando, string testo, string valore = null)

@@ -129,19 +129,19 @@ namespace AppControlloBiglietti.Tests
         {
             ApplicationContext contesto = await Collegato(NuovoContesto(), "controllore", "Controllo1");
             SessioneDTO sessione = await NuovaSessione(contesto);
-            string codice = CodiceValido(contesto, "B000000001");
+            string codice = CodiceValido(contesto, "B000000004");
 
             Connectivity.NetworkAccess = NetworkAccess.None;
             Biglietto biglietto = await contesto.ControllaQRCode(codice, sessione);
             biglietto.DataControlloBiglietto = new DateTime(2025, 3, 4, 9, 15, 0);
             biglietto.EsitoControlloControllore = EsitoControllo.Valido;
             await contesto.AggiungiBigliettoASessione(biglietto);
-            Assert.False((await new LocalDataService().GetBiglietto("B000000001")).Sincronizzato);
+            Assert.False((await new LocalDataService().GetBiglietto("B000000004")).Sincronizzato);
             Assert.Equal("04/03/2025 ore 09:15", (await contesto.ControllaQRCode(codice, sessione)).ControllatoIl);
 
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             await contesto.TerminaSessione();
-            Assert.True((await new LocalDataService().GetBiglietto("B000000001")).Sincronizzato);
+            Assert.True((await new LocalDataService().GetBiglietto("B000000004")).Sincronizzato);
             // Another inspector now sees the check from the server.
             ApplicationContext altro = await Collegato(NuovoContesto(), "esterno", "Esterno1");
             Biglietto visto = await altro.ControllaQRCode(codice, new SessioneDTO());

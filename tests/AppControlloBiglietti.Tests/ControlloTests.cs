@@ -18,27 +18,6 @@ namespace AppControlloBiglietti.Tests
     /// </summary>
     public class ControlloTests
     {
-        const string B1 = "00000101001TVD#B0000000012401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
-        const string A2 = "00000101001TVD#A0000000022401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030001234500200";
-        const string A3 = "00000101001TVD#A0000000032401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030006789000201";
-        const string B5 = "00000101001TVD#B0000000052401010000240101120000090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
-        const string B99 = "00000101001TVD#B0000000992401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
-
-        /// <summary>
-        /// Controllore: company (preselected) and Conferma, a town by three letters, its hamlet, then the
-        /// session's button opens the scanner.
-        /// </summary>
-        private static Telefono AlloScanner()
-        {
-            var telefono = Ambiente.Accedi();
-            telefono.Tocca("Conferma");
-            telefono.Scrivi("Comune di salita", "Cas");
-            telefono.Tocca("Castelvecchio");
-            telefono.Scrivi("Frazione di salita", "Bor");
-            telefono.Tocca("Borgo Alto");
-            telefono.Tocca("controllo]");
-            return telefono;
-        }
 
         private static Task<SessioneDTO> Sessione(int utente) => new LocalDataService().GetSessioneCorrente(utente);
 
@@ -57,7 +36,7 @@ namespace AppControlloBiglietti.Tests
         [Fact]
         public async Task Titolo_AziendaComuneFrazioneAprenoLoScanner_AutistaCiVaSubito()
         {
-            var telefono = AlloScanner();
+            var telefono = Ambiente.AlloScanner();
             Assert.IsType<ControlloBiglietto>(telefono.PaginaVisibile);
             SessioneDTO sessione = await Sessione(1);
             Assert.Equal(new[] { 1, 1, 1 }, new[] { sessione.Azienda.Id, sessione.ComuneDiSalita.Id, sessione.FrazioneDiSalita.Id });
@@ -70,13 +49,13 @@ namespace AppControlloBiglietti.Tests
         [Fact]
         public void Scan_OgniBigliettoDemoApreLaPaginaGiusta()
         {
-            var telefono = AlloScanner();
-            string schermo = telefono.Esegui("scan " + B1);
+            var telefono = Ambiente.AlloScanner();
+            string schermo = telefono.Esegui("scan " + Ambiente.B1);
             Assert.IsType<BigliettoValido>(telefono.PaginaVisibile);
             foreach (string atteso in new[] { "B000000001", "Trasporti Valle Demo", "Castelvecchio Borgo Alto", "San Pietro al Mare Marina" })
                 Assert.Contains(atteso, schermo);
 
-            foreach (var (codice, motivo) in new[] { (B5, "DATA E ORA NON VALIDA"), (B99, "BIGLIETTO NON EMESSO"), (A3, "CORSE TERMINATE") })
+            foreach (var (codice, motivo) in new[] { (Ambiente.B5, "DATA E ORA NON VALIDA"), (Ambiente.B99, "BIGLIETTO NON EMESSO"), (Ambiente.A3, "CORSE TERMINATE") })
             {
                 telefono.Esegui("back");
                 Assert.IsType<ControlloBiglietto>(telefono.PaginaVisibile);
@@ -93,12 +72,12 @@ namespace AppControlloBiglietti.Tests
         public async Task SiEOblitera_SalvanoIlControlloNellaSessioneNelRapportinoESulServer()
         {
             int primaSulServer = ControlliSulServer("B000000001").Length;
-            var telefono = AlloScanner();
-            telefono.Esegui("scan " + B1);
+            var telefono = Ambiente.AlloScanner();
+            telefono.Esegui("scan " + Ambiente.B1);
             Assert.Contains("Validità confermata correttamente", telefono.Tocca("LightButtonContainedEnabled"));
             Assert.IsType<ControlloSalvato>(telefono.PaginaVisibile);
             telefono.Tocca("altro biglietto");
-            telefono.Esegui("scan " + B1);
+            telefono.Esegui("scan " + Ambiente.B1);
             Assert.Contains("Obliterato correttamente", telefono.Tocca("ButtonOblitera"));
 
             Assert.Equal(new[] { false, true }, (await Sessione(1)).Biglietti.Select(b => b.Obliterato));
@@ -109,7 +88,7 @@ namespace AppControlloBiglietti.Tests
 
             var autista = Ambiente.Accedi("autista", "Guida1");
             autista.Tocca("Conferma");
-            string schermo = autista.Esegui("scan " + B1);
+            string schermo = autista.Esegui("scan " + Ambiente.B1);
             Assert.Contains("C001", schermo);
             Assert.Contains("OBLITERATO", schermo.Replace("NON OBLITERATO", ""));
         }
@@ -117,8 +96,8 @@ namespace AppControlloBiglietti.Tests
         [Fact]
         public async Task No_MotivazioneObbligatoria_SalvaIlControlloNonValido()
         {
-            var telefono = AlloScanner();
-            telefono.Esegui("scan " + A2);
+            var telefono = Ambiente.AlloScanner();
+            telefono.Esegui("scan " + Ambiente.A2);
             telefono.Tocca("iconano");
             Assert.IsType<SelezionaMotivazione>(telefono.PaginaVisibile);
             Assert.Contains("[Conferma] (disabled)", telefono.Schermo());
@@ -138,11 +117,11 @@ namespace AppControlloBiglietti.Tests
         {
             var autista = Ambiente.Accedi("autista", "Guida1");
             autista.Tocca("Conferma");
-            autista.Esegui("scan " + B1);
+            autista.Esegui("scan " + Ambiente.B1);
             autista.Tocca("LightButtonContainedEnabled");
             autista.Tocca("Controlla un altro biglietto");
             Assert.IsType<ControlloBiglietto>(autista.PaginaVisibile);
-            autista.Esegui("scan " + B1);
+            autista.Esegui("scan " + Ambiente.B1);
             Assert.IsType<BigliettoValido>(autista.PaginaVisibile);
         }
     }

@@ -20,34 +20,18 @@ namespace AppControlloBiglietti.Tests
     /// </summary>
     public class RapportiniTests
     {
-        const string B1 = "00000101001TVD#B0000000012401010000991231235900090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
-        const string B5 = "00000101001TVD#B0000000052401010000240101120000090L001#000001C0730###############00001PN###00001000100003PS###0000300030000000000001";
-
-        /// <summary>
-        /// A session boarding at Castelvecchio, then the scanner (no ticket yet).
-        /// </summary>
-        private static Telefono AlloScanner(string utente = "controllore", string password = "Controllo1")
-        {
-            var telefono = Ambiente.Accedi(utente, password);
-            telefono.Tocca("Conferma");
-            telefono.Scrivi("Comune di salita", "Cas");
-            telefono.Tocca("Castelvecchio");
-            telefono.Tocca("controllo]");
-            return telefono;
-        }
-
         /// <summary>
         /// B000000001 confirmed valid and, if asked, B000000005 rejected with "Data e ora non valida".
         /// </summary>
         private static Telefono ConBiglietti(bool ancheNonValido, string utente = "controllore", string password = "Controllo1")
         {
-            var telefono = AlloScanner(utente, password);
-            telefono.Esegui("scan " + B1);
+            var telefono = Ambiente.AlloScanner(utente, password);
+            telefono.Esegui("scan " + Ambiente.B1);
             telefono.Tocca("LightButtonContainedEnabled");
             if (ancheNonValido)
             {
                 telefono.Tocca("altro biglietto");
-                telefono.Esegui("scan " + B5);
+                telefono.Esegui("scan " + Ambiente.B5);
                 telefono.Tocca("Azioni");
                 telefono.Tocca("Data e ora non valida");
                 telefono.Tocca("Conferma");
@@ -104,9 +88,9 @@ namespace AppControlloBiglietti.Tests
         [Fact]
         public void Termina_AbilitataDalPrimoBiglietto_FineControlloChiudeESpegneLaScheda()
         {
-            var telefono = AlloScanner();
+            var telefono = Ambiente.AlloScanner();
             Assert.Contains("Termina (disabled)", telefono.Schermo());
-            telefono.Esegui("scan " + B1);
+            telefono.Esegui("scan " + Ambiente.B1);
             Assert.Contains("| Termina |", telefono.Tocca("LightButtonContainedEnabled"));
 
             string schermo = Chiudi(telefono);
@@ -119,7 +103,7 @@ namespace AppControlloBiglietti.Tests
         [Fact]
         public void Termina_SessioneVuotaCancellata_EsternoChiudeSubito()
         {
-            var telefono = AlloScanner();
+            var telefono = Ambiente.AlloScanner();
             Assert.Single(SessioniConSalita());
             // Without tickets the tab stays disabled: its Sì is run as the tab would.
             var termina = (Termina)NavigationPageDi(telefono, 3).RootPage;
@@ -147,7 +131,7 @@ namespace AppControlloBiglietti.Tests
 
             schermo = telefono.Tocca(TitoloDiOggi);
             Assert.IsType<DettaglioRapportino>(telefono.PaginaVisibile);
-            Assert.Contains("Castelvecchio  - San Pietro al Mare", schermo);
+            Assert.Contains("Castelvecchio Borgo Alto - San Pietro al Mare", schermo);
             Assert.Contains("B000000005", schermo);
 
             var voci = telefono.Voci.ToList();
