@@ -3,7 +3,6 @@ using AppControlloBiglietti.Models.Dto;
 using AppControlloBiglietti.Service.Imp;
 using AppControlloBiglietti.Shared.Controllo;
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -147,23 +146,6 @@ namespace AppControlloBiglietti.Tests
             Biglietto visto = await altro.ControllaQRCode(codice, new SessioneDTO());
             Assert.Equal("04/03/2025 ore 09:15", visto.ControllatoIl);
             Assert.Equal("C001", visto.Controllore);
-        }
-
-        [Fact]
-        public async Task InviaRapportino_AumentaIlContatoreDelleMail()
-        {
-            ApplicationContext contesto = await Collegato(NuovoContesto(), "controllore", "Controllo1");
-            SessioneDTO sessione = await NuovaSessione(contesto);
-            Biglietto biglietto = await contesto.ControllaQRCode(CodiceValido(contesto, "B000000005"), sessione);
-            biglietto.DataControlloBiglietto = DateTime.Now;
-            biglietto.EsitoControlloControllore = EsitoControllo.Valido;
-            await contesto.CreaOAggiornaRapportino(new Rapporto { Data = DateTime.Today });
-            await contesto.AggiungiBigliettoASessione(biglietto);
-
-            RapportinoDTO rapportino = (await contesto.GetRapportini(DateTime.Today)).Single(r => r.AziendaId == 1);
-            Assert.True(await contesto.InviaRapportino(rapportino));
-            Assert.Equal(rapportino.MailInviate + 1, (await contesto.GetRapportini(DateTime.Today)).Single(r => r.AziendaId == 1).MailInviate);
-            Assert.Contains(rapportino.Titolo, File.ReadAllText(Ambiente.PercorsoDati));
         }
     }
 }

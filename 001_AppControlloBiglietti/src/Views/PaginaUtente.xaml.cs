@@ -7,13 +7,11 @@ namespace AppControlloBiglietti.Views
     public partial class PaginaUtente : CalrotroContentPage
     {
         /// <summary>
-        /// Shows the logged-in user; the view model is autowired from the XAML. The user icon
-        /// inherited from CalrotroContentPage is removed: this page would only open itself again.
+        /// Shows the logged-in user; the view model is autowired from the XAML.
         /// </summary>
         public PaginaUtente()
         {
             InitializeComponent();
-            ToolbarItems.Clear();
         }
     }
 }
