@@ -41,6 +41,14 @@ namespace AppControlloBiglietti.Tests
             SessioneDTO sessione = await Sessione(1);
             Assert.Equal(new[] { 1, 1, 1 }, new[] { sessione.Azienda.Id, sessione.ComuneDiSalita.Id, sessione.FrazioneDiSalita.Id });
 
+            // After a restart the open session's town and hamlet are back and its button goes on.
+            var riavviato = Ambiente.Avvia(pulito: false);
+            string schermo = riavviato.Schermo();
+            foreach (string atteso in new[] { "Entry \"Comune di salita\": Castelvecchio\n", "Entry \"Frazione di salita\": Borgo Alto\n", "Button [Continua il controllo]\n" })
+                Assert.Contains(atteso, schermo);
+            riavviato.Tocca("controllo]");
+            Assert.IsType<ControlloBiglietto>(riavviato.PaginaVisibile);
+
             var autista = Ambiente.Accedi("autista", "Guida1");
             Assert.DoesNotContain("Comune di salita", autista.Tocca("Conferma"));
             Assert.IsType<ControlloBiglietto>(autista.PaginaVisibile);

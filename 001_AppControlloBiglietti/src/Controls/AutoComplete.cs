@@ -8,7 +8,7 @@ namespace AppControlloBiglietti.Controls
     /// <summary>
     /// An entry with a list of suggestions under it. Typing runs SearchCommand, which fills
     /// ItemsSource; the list shows while ItemsSource has items. Tapping a suggestion sets
-    /// SelectedItem, then runs SelectedItemCommand.
+    /// SelectedItem; each new item, tapped or bound, runs SelectedItemCommand.
     /// </summary>
     public class AutoComplete : ContentView
     {
@@ -24,7 +24,8 @@ namespace AppControlloBiglietti.Controls
                 propertyChanged: (b, vecchio, nuovo) => ((AutoComplete)b).OnItemsSourceChanged((IEnumerable)vecchio, (IEnumerable)nuovo));
 
         public static readonly BindableProperty SelectedItemProperty =
-            BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(AutoComplete), null, BindingMode.TwoWay);
+            BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(AutoComplete), null, BindingMode.TwoWay,
+                propertyChanged: (b, vecchio, nuovo) => ((AutoComplete)b).OnSelectedItemChanged(nuovo));
 
         public static readonly BindableProperty SearchCommandProperty =
             BindableProperty.Create(nameof(SearchCommand), typeof(ICommand), typeof(AutoComplete));
@@ -166,8 +167,22 @@ namespace AppControlloBiglietti.Controls
         private void OnSuggerimentoScelto(object suggerimento)
         {
             HideList();
+            if (Equals(SelectedItem, suggerimento))
+            {
+                SelectedItemCommand?.Execute(suggerimento);
+            }
             SelectedItem = suggerimento;
-            SelectedItemCommand?.Execute(suggerimento);
+        }
+
+        /// <summary>
+        /// A new item, tapped or set through the binding, runs SelectedItemCommand.
+        /// </summary>
+        private void OnSelectedItemChanged(object nuovo)
+        {
+            if (nuovo != null)
+            {
+                SelectedItemCommand?.Execute(nuovo);
+            }
         }
     }
 }
