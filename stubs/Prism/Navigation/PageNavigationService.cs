@@ -146,8 +146,7 @@ namespace Prism.Navigation
                 SelezionaScheda(schede, segmenti[0].Parametri);
                 return;
             }
-            var nav = Antenati(pagina).OfType<NavigationPage>().FirstOrDefault()
-                ?? throw new InvalidOperationException($"No NavigationPage holds {Nome(pagina)}.");
+            var nav = NavigationPageChiamante();
             foreach (var segmento in segmenti)
             {
                 var lasciata = nav.CurrentPage;
