@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Threading.Tasks;
 using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Service.Imp;
@@ -87,10 +85,7 @@ namespace AppControlloBiglietti.Tests
         /// </summary>
         private static IEnumerable<string> DalServer(string tabella, params string[] campi)
         {
-            using var dati = JsonDocument.Parse(File.ReadAllText(Ambiente.PercorsoDati));
-            return dati.RootElement.GetProperty(tabella).EnumerateArray()
-                .Select(r => string.Join(" ", new[] { "id" }.Concat(campi).Select(c => r.GetProperty(c).ToString())))
-                .ToList();
+            return Ambiente.SulServer(tabella).Select(r => string.Join(" ", new[] { "id" }.Concat(campi).Select(c => r.GetProperty(c).ToString())));
         }
     }
 }

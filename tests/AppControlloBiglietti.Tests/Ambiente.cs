@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using AppControlloBiglietti.Data;
 using Dispositivo;
 using Microsoft.AspNetCore.Builder;
@@ -38,6 +39,17 @@ namespace AppControlloBiglietti.Tests
         }
 
         private static string CartellaSorgenti([CallerFilePath] string file = "") => Path.GetDirectoryName(file);
+
+        /// <summary>
+        /// The rows of a table of the server's data file, as the server last wrote it.
+        /// </summary>
+        public static JsonElement[] SulServer(string tabella)
+        {
+            using (var dati = JsonDocument.Parse(File.ReadAllText(PercorsoDati)))
+            {
+                return dati.RootElement.GetProperty(tabella).EnumerateArray().Select(r => r.Clone()).ToArray();
+            }
+        }
 
         /// <summary>
         /// Empties the app's database, as on a phone where the app was just installed.

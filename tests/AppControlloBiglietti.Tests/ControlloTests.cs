@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -26,11 +25,7 @@ namespace AppControlloBiglietti.Tests
         /// </summary>
         private static JsonElement[] ControlliSulServer(string numero)
         {
-            using (var dati = JsonDocument.Parse(File.ReadAllText(Ambiente.PercorsoDati)))
-            {
-                return dati.RootElement.GetProperty("controlli").EnumerateArray()
-                    .Where(c => c.GetProperty("codiceBiglietto").GetString() == numero).Select(c => c.Clone()).ToArray();
-            }
+            return Ambiente.SulServer("controlli").Where(c => c.GetProperty("codiceBiglietto").GetString() == numero).ToArray();
         }
 
         [Fact]

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text.Json;
 using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Models;
 using AppControlloBiglietti.ViewModels;
@@ -68,10 +66,7 @@ namespace AppControlloBiglietti.Tests
 
         private static string[] PostaInUscita()
         {
-            using (var dati = JsonDocument.Parse(File.ReadAllText(Ambiente.PercorsoDati)))
-            {
-                return dati.RootElement.GetProperty("postaInUscita").EnumerateArray().Select(r => r.GetString()).ToArray();
-            }
+            return Ambiente.SulServer("postaInUscita").Select(r => r.GetString()).ToArray();
         }
 
         private static string PortaChiusa()
