@@ -265,7 +265,7 @@ namespace AppControlloBiglietti.ViewModels
                     ControllatoIlVisible = true;
                     ControllatoIl = Biglietto.ControllatoIl;
                     ControllatoDa = biglietto.Controllore;
-                    // Any outcome other than Ok is shown as "Non Valido", including values other
+                    // Any outcome other than Valido is shown as "Non Valido", including values other
                     // than the negative one.
                     EsitoControlloControllore = biglietto.EsitoControlloControllore == Shared.Controllo.EsitoControllo.Valido ? "Valido" : "Non Valido";
                     MotivazioniNonValidoControlloControllore = biglietto.MotivazioniNonValidoControlloControllore.ToMessage();

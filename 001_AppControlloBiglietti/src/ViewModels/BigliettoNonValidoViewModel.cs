@@ -185,7 +185,7 @@ namespace AppControlloBiglietti.ViewModels
                 {
                     ControllatoDa = Biglietto.Controllore;
                     // Uses upper-case labels, unlike the mixed-case "Valido"/"Non Valido" on the
-                    // detail screen. Every outcome that is not Ok reads "NON VALIDO".
+                    // detail screen. Every outcome that is not Valido reads "NON VALIDO".
                     EsitoControlloControllore = Biglietto.EsitoControlloControllore == Shared.Controllo.EsitoControllo.Valido ? "VALIDO" : "NON VALIDO";
                     MotivazioniNonValidoControlloControllore = Biglietto.MotivazioniNonValidoControlloControllore.ToMessage();
 

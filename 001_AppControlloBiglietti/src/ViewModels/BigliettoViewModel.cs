@@ -303,7 +303,7 @@ namespace AppControlloBiglietti.ViewModels
             Sessione.UtenteId = Utente.Id;
             await applicationContext.CreaOAggiornaSessione(Sessione);
             Sessione = await applicationContext.GetSessioneCorrente();
-            // A Manovratore goes straight to ticket checking after saving. Other roles continue to
+            // An Autista goes straight to ticket checking after saving. Other roles continue to
             // the town and hamlet step.
             if (Utente.Ruolo == RuoliUtenteApp.Autista)
             {
@@ -338,7 +338,7 @@ namespace AppControlloBiglietti.ViewModels
 
             IsEnabledSelezionaAzienda = false;
             Aziende = await applicationContext.EstraiAziende(Utente.Id);
-            // The first company is preselected. Switching is allowed only for a Manovratore with
+            // The first company is preselected. Switching is allowed only for an Autista with
             // more than one company.
             if (Aziende.Count > 0) 
                 AziendaSelezionata = Aziende.First();
@@ -378,10 +378,10 @@ namespace AppControlloBiglietti.ViewModels
 
             if (Utente == null) return;
             // The date can be changed only while the session has no tickets, or always for a
-            // Manovratore.
+            // Autista.
             EnableData = !Sessione.Biglietti.Any() || utente.Ruolo == RuoliUtenteApp.Autista;
 
-            // A Manovratore never carries a session over from an earlier day. It is ended and a
+            // An Autista never carries a session over from an earlier day. It is ended and a
             // fresh session starting now replaces it, and the picker shows its start.
             if (utente.Ruolo == RuoliUtenteApp.Autista && Sessione.Inizio.Date != DateTime.Today)
             {

@@ -275,7 +275,7 @@ namespace AppControlloBiglietti.ViewModels
                 AbbonamentoNonValido = false;
                 AbbonamentoEsaurito = false;
                 Biglietto.Motivazione = "Utilizzato";
-                // The display text says "Utilizzato" but the stored code is VIDIMATO; both are
+                // The display text says "Utilizzato" but the stored code is BigliettoGiaUtilizzato; both are
                 // used as they stand.
                 biglietto.Validita = Shared.Controllo.MotivazioniNonValido.BigliettoGiaUtilizzato;
             }

@@ -60,7 +60,7 @@ namespace AppControlloBiglietti.ViewModels
                 return;
             }
 
-            // Users with the Vendite role close the session right away and are never asked for the
+            // Users with the ControlloreEsterno role close the session right away and are never asked for the
             // alighting stop.
             if (utente.Ruolo == RuoliUtenteApp.ControlloreEsterno)
             {
