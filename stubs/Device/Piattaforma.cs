@@ -25,11 +25,6 @@ namespace Dispositivo
         public static CodaPrincipale Coda { get; } = new CodaPrincipale();
 
         /// <summary>
-        /// The addresses the app asked the phone to open (browser).
-        /// </summary>
-        public static List<Uri> UriAperti { get; } = new List<Uri>();
-
-        /// <summary>
         /// Sets Device.PlatformServices and registers the platform services; a second call does nothing.
         /// </summary>
         public static void Inizializza()

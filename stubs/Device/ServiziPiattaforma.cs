@@ -109,7 +109,6 @@ namespace Dispositivo
 
         public void OpenUriAction(Uri uri)
         {
-            Piattaforma.UriAperti.Add(uri);
             Piattaforma.Avvisa("browser opened " + uri);
         }
 
