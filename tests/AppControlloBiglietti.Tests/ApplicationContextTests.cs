@@ -104,6 +104,10 @@ namespace AppControlloBiglietti.Tests
             Assert.False(scaduto.BigliettoValido);
             Assert.Equal(MotivazioniNonValido.DataOraNonValida, scaduto.Validita);
             Assert.Contains("Data e ora non valida", scaduto.Motivazione);
+            // Uploaded without the inspector's outcome, its reason makes the check invalid.
+            await contesto.AggiungiBigliettoASessione(scaduto);
+            var sulServer = Ambiente.SulServer("controlli").Last();
+            Assert.Equal(("B000000005", (int)EsitoControllo.NonValido), (sulServer.GetProperty("codiceBiglietto").GetString(), sulServer.GetProperty("esito").GetInt32()));
 
             Biglietto sconosciuto = await contesto.ControllaQRCode(CodiceValido(contesto, "X999999999"), sessione);
             Assert.False(sconosciuto.BigliettoValido);
@@ -131,6 +135,7 @@ namespace AppControlloBiglietti.Tests
             string codice = CodiceValido(contesto, "B000000004");
 
             Connectivity.NetworkAccess = NetworkAccess.None;
+            await contesto.AggiungiBigliettoASessione(await contesto.ControllaQRCode(CodiceValido(contesto, "B000000006"), sessione));
             Biglietto biglietto = await contesto.ControllaQRCode(codice, sessione);
             biglietto.DataControlloBiglietto = new DateTime(2025, 3, 4, 9, 15, 0);
             biglietto.EsitoControlloControllore = EsitoControllo.Valido;
@@ -141,6 +146,8 @@ namespace AppControlloBiglietti.Tests
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             await contesto.TerminaSessione();
             Assert.True((await new LocalDataService().GetBiglietto("B000000004")).Sincronizzato);
+            // A session closed without an alighting town sends only its last pending check.
+            Assert.False((await new LocalDataService().GetBiglietto("B000000006")).Sincronizzato);
             // Another inspector now sees the check from the server.
             ApplicationContext altro = await Collegato(NuovoContesto(), "esterno", "Esterno1");
             Biglietto visto = await altro.ControllaQRCode(codice, new SessioneDTO());

@@ -14,7 +14,7 @@ namespace AppControlloBiglietti.Tests
         {
             string codice = "000001" + connettore.ToString("D2") + azienda.ToString("D3") + "AZ01"
                 + numero.PadLeft(10, '#') + partenza + arrivo + "00090" + "L0001" + "000001"
-                + "LINEA01".PadRight(20, '#') + "00001" + "PO001" + comunePartenza.ToString("D5")
+                + "CORSA01".PadRight(20, '#') + "00001" + "PO001" + comunePartenza.ToString("D5")
                 + frazionePartenza.ToString("D4") + "00002" + "PO002" + comuneArrivo.ToString("D5")
                 + frazioneArrivo.ToString("D4") + tessera.ToString("D8") + tariffa;
             Assert.Equal(132, codice.Length);
@@ -31,6 +31,7 @@ namespace AppControlloBiglietti.Tests
             Assert.Equal(2, biglietto.IdConnettore);
             Assert.Equal(7, biglietto.IdAzienda);
             Assert.Equal("AZ01", biglietto.CodiceContabileAzienda);
+            Assert.Equal(("L0001", "CORSA01"), (biglietto.CodiceContabileLinea, biglietto.CodiceContabileCorsa));
             Assert.Equal("15/03/24", biglietto.Partenza);
             Assert.Equal("10:30", biglietto.OraPartenza);
             Assert.Equal(new System.DateTime(2024, 3, 15, 10, 30, 0), biglietto.DataOraPartenza);

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using AppControlloBiglietti.Models;
 using AppControlloBiglietti.Models.Dto;
 using AppControlloBiglietti.Service.Imp;
+using AppControlloBiglietti.Service.Mock;
 using AppControlloBiglietti.Shared.Controllo;
 using AppControlloBiglietti.Views;
 using Dispositivo;
@@ -88,6 +89,8 @@ namespace AppControlloBiglietti.Tests
             Assert.Equal((2, 2), (rapportino.BigliettiControllati, rapportino.BigliettiValidi));
             var sulServer = ControlliSulServer("B000000001").Skip(primaSulServer).ToArray();
             Assert.Equal(new[] { true, true }, sulServer.Select(c => c.GetProperty("utenteId").GetInt32() == 1 && c.GetProperty("esito").GetInt32() == 0));
+            // A check the server refuses (no token) is not taken for recorded.
+            Assert.False(await new MockRemoteData(new ParametriApplicazione { ApiBaseAddress = Ambiente.Indirizzo }).InviaControlloBiglietto(new DettaglioControlloBiglietto()));
 
             var autista = Ambiente.Accedi("autista", "Guida1");
             autista.Tocca("Conferma");

@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Models;
+using AppControlloBiglietti.Service;
+using AppControlloBiglietti.Service.Imp;
+using AppControlloBiglietti.Service.Mock;
+using AppControlloBiglietti.Shared.Controllo;
 using AppControlloBiglietti.ViewModels;
 using AppControlloBiglietti.Views;
 using Dispositivo;
@@ -38,13 +43,21 @@ namespace AppControlloBiglietti.Tests
         }
 
         /// <summary>
-        /// Termina tab, Sì, alighting town San Pietro al Mare, Fine Controllo.
+        /// Termina tab, Sì, alighting town San Pietro al Mare (if asked, after Castelvecchio and its
+        /// hamlet Borgo Alto), Fine Controllo.
         /// </summary>
-        private static string Chiudi(Telefono telefono)
+        private static string Chiudi(Telefono telefono, bool primaUnAltroComune = false)
         {
             telefono.Esegui("tab Termina");
             telefono.Tocca("LightButtonContainedEnabled");
             Assert.IsType<SelezionaDiscesa>(telefono.PaginaVisibile);
+            if (primaUnAltroComune)
+            {
+                telefono.Scrivi("Comune di discesa", "Cas");
+                telefono.Tocca("Castelvecchio");
+                telefono.Scrivi("Frazione di discesa", "Bor");
+                telefono.Tocca("Borgo Alto");
+            }
             telefono.Scrivi("Comune di discesa", "San");
             telefono.Tocca("San Pietro al Mare");
             return telefono.Tocca("Fine Controllo");
@@ -88,15 +101,16 @@ namespace AppControlloBiglietti.Tests
             telefono.Esegui("scan " + Ambiente.B1);
             Assert.Contains("| Termina |", telefono.Tocca("LightButtonContainedEnabled"));
 
-            string schermo = Chiudi(telefono);
+            // The hamlet picked for the first alighting town is not kept with the second.
+            string schermo = Chiudi(telefono, primaUnAltroComune: true);
             Assert.IsType<Views.Biglietto>(telefono.PaginaVisibile);
             Assert.Contains("Termina (disabled)", schermo);
             Sessione chiusa = SessioniConSalita().Single();
-            Assert.Equal((false, 3), (chiusa.SessioneAvviata, chiusa.ComuneDiDiscesaId));
+            Assert.Equal((false, 3, 0), (chiusa.SessioneAvviata, chiusa.ComuneDiDiscesaId, chiusa.FrazioneDiDiscesaId));
         }
 
         [Fact]
-        public void Termina_SessioneVuotaCancellata_EsternoChiudeSubito()
+        public void Termina_SessioneVuotaCancellata_EsternoEAutistaChiudonoSubito()
         {
             var telefono = Ambiente.AlloScanner();
             Assert.Single(SessioniConSalita());
@@ -112,6 +126,18 @@ namespace AppControlloBiglietti.Tests
             Assert.IsType<Views.Biglietto>(esterno.PaginaVisibile);
             Sessione chiusa = SessioniConSalita().Single();
             Assert.Equal((false, 0), (chiusa.SessioneAvviata, chiusa.ComuneDiDiscesaId));
+
+            // A driver's session has no boarding town: Sì closes it at once too.
+            var autista = Ambiente.Accedi("autista", "Guida1");
+            autista.Tocca("Conferma");
+            autista.Esegui("scan " + Ambiente.B1);
+            autista.Tocca("LightButtonContainedEnabled");
+            autista.Esegui("tab Termina");
+            Assert.Contains("Termina (disabled)", autista.Tocca("LightButtonContainedEnabled"));
+            using (var db = new SQLite.SQLiteConnection(Constants.DatabasePath))
+            {
+                Assert.False(db.Table<Sessione>().Where(s => s.AziendaId > 0).Single().SessioneAvviata);
+            }
         }
 
         [Fact]
@@ -138,7 +164,7 @@ namespace AppControlloBiglietti.Tests
         }
 
         [Fact]
-        public void InvioEmail_SiLaMetteInUscita_ConServerSpentoNonInviata()
+        public async Task InvioEmail_SiLaMetteInUscita_ConServerSpentoNonInviata()
         {
             var telefono = ConBiglietti(false);
             telefono.Esegui("tab Rapportino");
@@ -150,7 +176,10 @@ namespace AppControlloBiglietti.Tests
             string[] posta = PostaInUscita();
             Assert.Equal(prima + 1, posta.Length);
             Assert.Contains(TitoloDiOggi, posta.Last());
-            Assert.Contains("MAIL INVIATE: | 1 |", telefono.Tocca("Torna a elenco rapportini"));
+            // Hardware back goes to the list once, as the page's button does.
+            string schermo = telefono.Esegui("back");
+            Assert.DoesNotContain("not handled", schermo);
+            Assert.Contains("MAIL INVIATE: | 1 |", schermo);
 
             // The same phone started again, logged in, with the server's address on a closed port.
             Environment.SetEnvironmentVariable("API_BASE_ADDRESS", PortaChiusa());
@@ -162,6 +191,26 @@ namespace AppControlloBiglietti.Tests
             Assert.IsType<EmailNonInviataCorrettamente>(spento.PaginaVisibile);
             Assert.Equal(prima + 1, PostaInUscita().Length);
             Assert.Contains("MAIL INVIATE: | 1 |", spento.Tocca("Torna a elenco rapportini"));
+            spento.Tocca(TitoloDiOggi);
+            spento.Tocca("Email.png");
+            spento.Tocca("LightButtonContainedEnabled");
+            schermo = spento.Esegui("back");
+            Assert.DoesNotContain("not handled", schermo);
+            Assert.Contains("MAIL INVIATE: | 1 |", schermo);
+
+            // Refused by the server (no token), a report is not taken for sent; accepted, it carries
+            // its detail lines. Both remote services.
+            var parametri = new ParametriApplicazione { ApiBaseAddress = Ambiente.Indirizzo };
+            var dettagli = new List<DettaglioRapportinoDTO> { new DettaglioRapportinoDTO { CodiciBiglietti = new List<Models.Biglietto> {
+                new Models.Biglietto { Numero = "B000000005", Validita = MotivazioniNonValido.DataOraNonValida } } } };
+            foreach (IRemoteData remoto in new IRemoteData[] { new RemoteDataService(parametri), new MockRemoteData(parametri) })
+            {
+                parametri.SetToken(null);
+                Assert.False(await remoto.InviaRapportino(new RapportinoDTO(), dettagli));
+                parametri.SetToken((await remoto.Login("controllore", "Controllo1")).Token);
+                Assert.True(await remoto.InviaRapportino(new RapportinoDTO(), dettagli));
+                Assert.EndsWith("non validi: B000000005", PostaInUscita().Last());
+            }
         }
 
         [Fact]

@@ -361,9 +361,9 @@ namespace AppControlloBiglietti.ViewModels
 
                 if (!string.IsNullOrWhiteSpace(biglietto.ControllatoIl))
                 {
-                    // A previous check dated today raises the warning. The comparison uses the
-                    // device's local today, while new check times come from GetNowRomeTime.
-                    if (DateTime.ParseExact(biglietto.ControllatoIl, format, CultureInfo.InvariantCulture).Date == DateTime.Today)
+                    // A previous check dated today raises the warning. Today is Rome's, as are the
+                    // check times from GetNowRomeTime.
+                    if (DateTime.ParseExact(biglietto.ControllatoIl, format, CultureInfo.InvariantCulture).Date == applicationContext.GetNowRomeTime().Date)
                     {
                         Warining = true;
                     }

@@ -49,6 +49,7 @@ namespace AppControlloBiglietti.ViewModels
         private ObservableCollection<Frazione> frazioniDiSalita;
         private string comuniSalitaSelectedItem;
         private string frazioniSalitaSelectedItem;
+        private readonly Task caricamentoAziende;
 
         public DelegateCommand ConfermaCommand { get; private set; }
         public DelegateCommand IniziaControlloCommand { get; private set; }
@@ -157,9 +158,9 @@ namespace AppControlloBiglietti.ViewModels
                 }
             });
             InitCommand = new DelegateCommand(OnInit);
-            // Loading runs in the background without being awaited, so the constructor returns
-            // before Aziende is set.
-            _ = Task.Run(async () => await CaricaDati());
+            // Loading runs in the background, so the constructor returns before Aziende is set;
+            // ScegliSchermata awaits it before restoring the session's company.
+            caricamentoAziende = Task.Run(async () => await CaricaDati());
         }
 
         private bool CanInizioConferma()
@@ -255,7 +256,7 @@ namespace AppControlloBiglietti.ViewModels
                 }
             } else
             {
-                stepFrazione = true;
+                StepFrazione = true;
 
             }
         }
@@ -464,6 +465,7 @@ namespace AppControlloBiglietti.ViewModels
             {
                 // If the stored company is not among this user's companies, the current selection
                 // is kept.
+                await caricamentoAziende;
                 AziendaSelezionata = Aziende.FirstOrDefault(o => o.Id == Sessione.Azienda.Id) ?? AziendaSelezionata;
                 DataSelezionata = Sessione.Inizio;
 

@@ -47,7 +47,7 @@ namespace AppControlloBiglietti.ViewModels
         public bool Analizza
         {
             get { return analizza; }
-            set { analizza = value; }
+            set { SetProperty(ref analizza, value); }
         }
         public bool DebugMode
         {

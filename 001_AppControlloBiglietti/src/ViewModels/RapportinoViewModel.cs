@@ -64,9 +64,9 @@ namespace AppControlloBiglietti.ViewModels
             set
             {
                 SetProperty(ref _dataSelezionata, value);
-                // Loading runs on a background thread without being awaited; property changes are
-                // raised from that thread and errors are not observed.
-                Task.Run(async () => await CaricaDati());
+                // Loading starts on the caller's thread without being awaited; errors are not
+                // observed.
+                _ = CaricaDati();
             }
         }
 
@@ -92,7 +92,7 @@ namespace AppControlloBiglietti.ViewModels
             RapportinoSelezionato = new DelegateCommand<RapportinoDTO>(OnRapportinoSelezionato);
             ResetRapportini = new DelegateCommand(async () => await OnResetRapportini());
 
-            Task.Run(async () => await CaricaDati());
+            _ = CaricaDati();
 
             // Both messages reload the reports when a ticket page change or a driver save is
             // announced with the argument "Biglietto".
@@ -116,7 +116,12 @@ namespace AppControlloBiglietti.ViewModels
 
         private async Task CaricaDati()
         {
-            Rapportini = await applicationContext.GetRapportini(DataSelezionata);
+            DateTime data = DataSelezionata;
+            var rapportini = await applicationContext.GetRapportini(data);
+            // A load for a date no longer selected is dropped, so it cannot replace newer reports.
+            if (data != DataSelezionata)
+                return;
+            Rapportini = rapportini;
 
             // The company name comes from the last report that has one, falling back to the
             // logged-in user's company.
@@ -129,10 +134,16 @@ namespace AppControlloBiglietti.ViewModels
 
         private async Task OnResetRapportini()
         {
-            // Drives the refresh indicator; if CaricaDati throws, it is never set back to false.
+            // Drives the refresh indicator, set back to false even if CaricaDati throws.
             IsRefreshing = true;
-            await CaricaDati();
-            IsRefreshing = false;
+            try
+            {
+                await CaricaDati();
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
 
         private async void OnRapportinoSelezionato(RapportinoDTO rapportino)

@@ -265,6 +265,9 @@ namespace AppControlloBiglietti.ViewModels
                 // Matched by name; with duplicate names the first returned town wins, and no match
                 // leaves the hamlet field disabled.
                 this.Sessione.ComuneDiDiscesa = this.ListaComuniDiDiscesa.FirstOrDefault(x => x.Nome == this.ComuniDiscesaText);
+                // A hamlet chosen for the previous town does not belong to this one.
+                this.Sessione.FrazioneDiDiscesa = new Frazione();
+                this.FrazioniDiscesaText = "";
                 if (this.Sessione.ComuneDiDiscesa != null)
                 {
                     // An empty filter fetches all hamlets of the town only to decide whether the

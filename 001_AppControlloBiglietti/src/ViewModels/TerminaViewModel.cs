@@ -71,13 +71,14 @@ namespace AppControlloBiglietti.ViewModels
             }
 
             // The alighting stop is requested only if a boarding municipality was recorded (Id
-            // above 0). Otherwise the session is left as it is and the view is only disabled.
+            // above 0). Otherwise the session is closed at once and the view disabled.
             if (sessione.ComuneDiSalita.Id > 0)
             {
                 await navigationService.NavigateAsync(nameof(Views.SelezionaDiscesa));
             }
             else
             {
+                await applicationContext.TerminaSessione();
                 MessagingCenter.Send("Termina", "ChangePage", nameof(Views.Biglietto));
                 MessagingCenter.Send("Termina", "Disabilita", "si");
             }

@@ -18,8 +18,8 @@ namespace AppControlloBiglietti.Views
         protected override bool OnBackButtonPressed()
         {
             ((EmailInviataCorrettamenteViewModel)BindingContext).CommandTornaRapportino.Execute();
-            // Returning false also lets the default back handling run after the command.
-            return false;
+            // Returning true marks the back press as handled, so only the command navigates.
+            return true;
         }
     }
 }

@@ -26,9 +26,8 @@ namespace AppControlloBiglietti.Views
         {
             ((EmailNonInviataCorrettamenteViewModel)BindingContext).CommandTornaRapportino.Execute();
 
-            // Returning false leaves Xamarin.Forms' default back handling active alongside the
-            // command.
-            return false;
+            // Returning true marks the back press as handled, so only the command navigates.
+            return true;
         }
     }
 }

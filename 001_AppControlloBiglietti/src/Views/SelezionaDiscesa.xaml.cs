@@ -9,9 +9,9 @@ namespace AppControlloBiglietti.Views
     {
         public SelezionaDiscesa()
         {
-            // Hides the keyboard whenever a string sender publishes "Notify" on "Discesa";
-            // subscribed before InitializeComponent, never unsubscribed here.
-            MessagingCenter.Subscribe<string, string>("Discesa", "Notify", (sender, arg) =>
+            // Hides the keyboard whenever a string sender publishes "Notify"; subscribed before
+            // InitializeComponent, with the page as subscriber, so it ends with the page.
+            MessagingCenter.Subscribe<string, string>(this, "Notify", (sender, arg) =>
             {
                 DependencyService.Get<IKeyboardInteractions>().HideKeyboard();
             });

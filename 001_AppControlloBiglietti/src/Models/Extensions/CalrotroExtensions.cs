@@ -193,8 +193,8 @@ namespace AppControlloBiglietti.Models.Extensions
                 titoloViaggio.IdCorsa = idCorsaInt;
             }
 
-            //CodiceContabileLinea
-            titoloViaggio.CodiceContabileLinea = QRCode.Substring(61, 20).Replace("#", "");
+            //CodiceContabileCorsa
+            titoloViaggio.CodiceContabileCorsa = QRCode.Substring(61, 20).Replace("#", "");
             //IdFermataPartenza
             string idFermataPartenzaString = QRCode.Substring(81, 5);
             int idFermataPartenzaInt = 0;

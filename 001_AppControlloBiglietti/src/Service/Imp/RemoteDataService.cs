@@ -80,7 +80,7 @@ namespace AppControlloBiglietti.Service.Imp {
             using (HttpClient httpClient = GetHttpClient()) {
                 string url = $"{parametriApplicazione.GetApiBaseAddress()}api/Controllo/" +
                      $"GetDatiAbbonamento?" +
-                     $"codiceBiglietto={codiceBiglietto}&" +
+                     $"codiceBiglietto={Uri.EscapeDataString(codiceBiglietto)}&" +
                      $"aziendaId={aziendaId}&" +
                      $"connettoreId={connettoreId}";
                 
@@ -125,7 +125,7 @@ namespace AppControlloBiglietti.Service.Imp {
            
             using (HttpClient httpClient = GetHttpClient()) {
                 string url = $"{parametriApplicazione.GetApiBaseAddress()}api/Controllo" +
-                    $"?codiceBiglietto={codiceBiglietto}" +
+                    $"?codiceBiglietto={Uri.EscapeDataString(codiceBiglietto)}" +
                     $"&aziendaId={aziendaId}" +
                     $"&connettoreId={connettoreId}";
                 try {
@@ -463,8 +463,7 @@ namespace AppControlloBiglietti.Service.Imp {
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized) {
                         MessagingCenter.Send("RemoteRequest", "Unauthorized", "user");
                     }
-                    // Throws on any non-success status, and the catch turns that into false. This
-                    // is the only place where the status code decides the result.
+                    // Throws on any non-success status, and the catch turns that into false.
                     response.EnsureSuccessStatusCode();
                 }
             } catch {
@@ -475,7 +474,7 @@ namespace AppControlloBiglietti.Service.Imp {
 
         /// <summary>
         /// Any exception, including a null dettagli list or a null CodiciBiglietti inside a detail,
-        /// ends in false.
+        /// and any non-success status end in false.
         /// </summary>
         public async Task<bool> InviaRapportino(RapportinoDTO rapportino, List<DettaglioRapportinoDTO> dettagli) {
             try {
@@ -510,6 +509,7 @@ namespace AppControlloBiglietti.Service.Imp {
                     string url = $"{parametriApplicazione.GetApiBaseAddress()}api/Rapportini";
                     var json = JsonSerializer.Serialize(dto);
                     var response = await httpClient.PostAsJsonAsync(url, dto);
+                    response.EnsureSuccessStatusCode();
                 }
                 return true;
             } catch {

@@ -227,13 +227,14 @@ namespace AppControlloBiglietti.Service.Imp
                         // The role of the session's user decides whether the session data goes
                         // along with the ticket.
                         Authentication utente = await utenteRepository.GetAsync(sessione.UtenteId);
+                        // Pending checks of the same session made after this one.
                         int numeroControlliSessione = (await repository.GetAsync())
-                                                                      .Where(b => !b.Sincronizzato && b.SessioneId == biglietto.SessioneId)
+                                                                      .Where(b => !b.Sincronizzato && b.SessioneId == biglietto.SessioneId && b.Id > biglietto.Id)
                                                                       .Count();
 
                         if ((utente.Ruolo == 0) ||                      // se controllore, invia ogni biglietto
                             (sessione.ComuneDiDiscesaId != 0) ||        // se biglietto della sessione disabilitata, invia tutto
-                            numeroControlliSessione > 0)                // se sessione disabilitata, invia l'ultimo biglietto, che ha 0 come ComuneDiDiscesaId
+                            numeroControlliSessione == 0)               // se sessione disabilitata, invia l'ultimo biglietto, che ha 0 come ComuneDiDiscesaId
                         {
                             // The inspector's explicit outcome takes precedence. Otherwise the
                             // outcome comes from whether Validita has a value. Role 0 sends no
@@ -245,7 +246,7 @@ namespace AppControlloBiglietti.Service.Imp
                                 ConnettoreId = biglietto.IdConnettore,
                                 BigliettoId = biglietto.Id,
                                 DataControllo = biglietto.DataControlloBiglietto,
-                                Esito = biglietto.EsitoControlloControllore ?? (biglietto.Validita != null ? EsitoControllo.Valido : EsitoControllo.NonValido),
+                                Esito = biglietto.EsitoControlloControllore ?? (biglietto.Validita == null ? EsitoControllo.Valido : EsitoControllo.NonValido),
                                 Obliterato = biglietto.Obliterato,
                                 MotivazioneNonValido = biglietto.Validita,
                                 UtenteId = UtenteId,

@@ -1,4 +1,5 @@
 using AppControlloBiglietti.Models;
+using AppControlloBiglietti.Shared.AppControlli;
 using AppControlloBiglietti.Shared.Applicazione;
 using AppControlloBiglietti.Shared.Configurazione;
 using AppControlloBiglietti.Shared.Controllo;
@@ -7,6 +8,7 @@ using AppControlloBiglietti.Shared.ImpostazioniSistema;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
@@ -56,7 +58,7 @@ namespace AppControlloBiglietti.Service.Mock
 
             using (HttpClient httpClient = GetHttpClient())
             {
-                string uri = string.Format("{0}api/Controllo/GetDatiAbbonamento?codiceBiglietto={1}&aziendaId={2}&connettoreId={3}", parametriApplicazione.GetApiBaseAddress(), codiceBiglietto, aziendaId, connettoreId);
+                string uri = string.Format("{0}api/Controllo/GetDatiAbbonamento?codiceBiglietto={1}&aziendaId={2}&connettoreId={3}", parametriApplicazione.GetApiBaseAddress(), Uri.EscapeDataString(codiceBiglietto), aziendaId, connettoreId);
                 try
                 {
                     // The 1500 ms timeout cancels the request. That cancellation, and any other
@@ -97,7 +99,7 @@ namespace AppControlloBiglietti.Service.Mock
         {
             using (HttpClient httpClient = GetHttpClient())
             {
-                string uri = string.Format("{0}api/Controllo?codiceBiglietto={1}&aziendaId={2}&connettoreId={3}", parametriApplicazione.GetApiBaseAddress(), codiceBiglietto, aziendaId, connettoreId);
+                string uri = string.Format("{0}api/Controllo?codiceBiglietto={1}&aziendaId={2}&connettoreId={3}", parametriApplicazione.GetApiBaseAddress(), Uri.EscapeDataString(codiceBiglietto), aziendaId, connettoreId);
                 try
                 {
                     // The 600 ms timeout cancels the request. Only TaskCanceledException is caught
@@ -112,14 +114,14 @@ namespace AppControlloBiglietti.Service.Mock
                         {
                             // Null dates become an empty string, and other dates use
                             // ToShortDateString with the device's current culture. NonObliterato
-                            // is the inverse of Obliterato, so Obliterato must have a value.
+                            // is the inverse of Obliterato, and false when Obliterato has no value.
                             var bigliettoEsistente = new Biglietto
                             {
                                 Numero = codiceBiglietto,
                                 Validita = bigliettoControllato.MotivazioneNonValidoControlloControllore,
                                 BigliettoValido = bigliettoControllato.BigliettoValido,
                                 Esiste = bigliettoControllato.BigliettoEsiste,
-                                NonObliterato = !bigliettoControllato.Obliterato.Value,
+                                NonObliterato = !bigliettoControllato.Obliterato ?? false,
                                 DataObliterazione = bigliettoControllato.DataObliterazione == null ? "" : bigliettoControllato.DataObliterazione.Value.ToShortDateString(),
                                 Controllore = bigliettoControllato.Controllore,
                                 DataControllo = bigliettoControllato.DataControlloControllore == null ? "" : bigliettoControllato.DataControlloControllore.Value.ToShortDateString(),
@@ -330,11 +332,10 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Controllo";
-                // The response status is not read, so the result is true whenever the post
-                // finishes without throwing.
+                // Only a success status counts as recorded.
                 var psp = await httpClient.PostAsJsonAsync(uri, controllo);
+                return psp.IsSuccessStatusCode;
             }
-            return true;
         }
 
         public async Task<bool> InviaRapportino(RapportinoDTO rapportino, List<DettaglioRapportinoDTO> dettagli)
@@ -342,12 +343,31 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Rapportini";
-                // Only the rapportino object goes in the request body. The result is true whenever
-                // the post finishes without throwing.
-                var psp = await httpClient.PostAsJsonAsync(uri, rapportino);
-
+                // The report goes with its detail lines; only a success status counts as sent.
+                var psp = await httpClient.PostAsJsonAsync(uri, new RapportinoApp
+                {
+                    Id = rapportino.Id,
+                    AziendaId = rapportino.AziendaId,
+                    Data = rapportino.Data,
+                    MailInviate = rapportino.MailInviate,
+                    Titolo = rapportino.Titolo,
+                    BigliettiControllati = rapportino.BigliettiControllati,
+                    BigliettiValidi = rapportino.BigliettiValidi,
+                    BigliettiNonValidi = rapportino.BigliettiNonValidi,
+                    Dettagli = dettagli.Select(d => new DettaglioRapportinoApp
+                    {
+                        Azienda = d.Azienda,
+                        Raggruppamento = d.Raggruppamento,
+                        DataSalita = d.DataSalita == DateTime.MinValue ? (DateTime?)null : d.DataSalita,
+                        DataDiscesa = d.DataDiscesa == DateTime.MinValue ? (DateTime?)null : d.DataDiscesa,
+                        BigliettiControllati = d.BigliettiControllati,
+                        BigliettiValidi = d.BigliettiValidi,
+                        BigliettiNonValidi = d.BigliettiNonValidi,
+                        CodiciBiglietti = d.CodiciBiglietti.Select(c => new BigliettoRapportinoDto { CodiceBiglietto = c.Numero, IdAzienda = c.IdAzienda, IdCorsa = c.IdCorsa, Validita = c.Validita }).ToList()
+                    }).ToList()
+                });
+                return psp.IsSuccessStatusCode;
             }
-            return true;
         }
     }
 }
