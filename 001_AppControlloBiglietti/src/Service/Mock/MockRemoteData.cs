@@ -40,8 +40,7 @@ namespace AppControlloBiglietti.Service.Mock
             {
                 // The Authorization header is set only when a token is stored, so with no token
                 // requests go out without it.
-                AuthenticationHeaderValue result = new AuthenticationHeaderValue("bearer", token);
-                httpClient.DefaultRequestHeaders.Authorization = result;
+                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
             }
             return httpClient;
         }
@@ -64,10 +63,10 @@ namespace AppControlloBiglietti.Service.Mock
                     // The 1500 ms timeout cancels the request. That cancellation, and any other
                     // exception, is caught below and returns null, so the caller cannot tell a
                     // timeout from a failed call.
-                    var psp = await httpClient.GetAsync(uri, new System.Threading.CancellationTokenSource(1500).Token);
-                    if (psp.IsSuccessStatusCode)
+                    var risposta = await httpClient.GetAsync(uri, new System.Threading.CancellationTokenSource(1500).Token);
+                    if (risposta.IsSuccessStatusCode)
                     {
-                        var dettaglioAbbonamento = await psp.Content.ReadFromJsonAsync<DettaglioAbbonamento>();
+                        var dettaglioAbbonamento = await risposta.Content.ReadFromJsonAsync<DettaglioAbbonamento>();
 
                         if (dettaglioAbbonamento != null)
                         {
@@ -80,7 +79,7 @@ namespace AppControlloBiglietti.Service.Mock
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -104,11 +103,11 @@ namespace AppControlloBiglietti.Service.Mock
                 {
                     // The 600 ms timeout cancels the request. Only TaskCanceledException is caught
                     // and turned into null; other exceptions reach the caller.
-                    var psp = await httpClient.GetAsync(uri, new System.Threading.CancellationTokenSource(600).Token);
-                    if (psp.IsSuccessStatusCode)
+                    var risposta = await httpClient.GetAsync(uri, new System.Threading.CancellationTokenSource(600).Token);
+                    if (risposta.IsSuccessStatusCode)
                     {
 
-                        var bigliettoControllato = await psp.Content.ReadFromJsonAsync<BigliettoControllato>();
+                        var bigliettoControllato = await risposta.Content.ReadFromJsonAsync<BigliettoControllato>();
 
                         if (bigliettoControllato != null)
                         {
@@ -134,7 +133,7 @@ namespace AppControlloBiglietti.Service.Mock
                         return null;
                     }
                 }
-                catch (TaskCanceledException time)
+                catch (TaskCanceledException)
                 {
                     return null;
                 }
@@ -147,10 +146,10 @@ namespace AppControlloBiglietti.Service.Mock
             {
                 // The refresh call sends the token currently stored, through GetHttpClient. A
                 // non-success status yields null.
-                var _response = await httpClient.GetAsync(parametriApplicazione.GetApiBaseAddress() + "api/RefreshToken");
-                if (_response.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(parametriApplicazione.GetApiBaseAddress() + "api/RefreshToken");
+                if (risposta.IsSuccessStatusCode)
                 {
-                    return await _response.Content.ReadFromJsonAsync<RisultatoLogin>();
+                    return await risposta.Content.ReadFromJsonAsync<RisultatoLogin>();
                 }
                 return null;
             }
@@ -161,12 +160,12 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Aziende";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
                     // A non-success status yields null, and callers must handle it as distinct
                     // from an empty list.
-                    return await psp.Content.ReadFromJsonAsync<List<DatiAzienda>>();
+                    return await risposta.Content.ReadFromJsonAsync<List<DatiAzienda>>();
                 }
                 return null;
             }
@@ -177,10 +176,10 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Comuni";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
-                    var comuni = await psp.Content.ReadFromJsonAsync<List<DatiComune>>();
+                    var comuni = await risposta.Content.ReadFromJsonAsync<List<DatiComune>>();
                     foreach (var c in comuni)
                     {
                         // The server's Denominazione becomes the Nome shown in the app.
@@ -197,11 +196,11 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Frazioni";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
-                    var framenti = await psp.Content.ReadFromJsonAsync<List<DatiFrazione>>();
-                    foreach (var f in framenti)
+                    var datiFrazioni = await risposta.Content.ReadFromJsonAsync<List<DatiFrazione>>();
+                    foreach (var f in datiFrazioni)
                     {
                         // ComuneId is kept so that districts can be linked to their town.
                         frazioni.Add(new Frazione { Id = f.Id, Nome = f.Denominazione, ComuneId = f.ComuneId });
@@ -219,11 +218,11 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Corse";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
-                    var framenti = await psp.Content.ReadFromJsonAsync<List<DatiCorsa>>();
-                    foreach (var f in framenti)
+                    var datiCorse = await risposta.Content.ReadFromJsonAsync<List<DatiCorsa>>();
+                    foreach (var f in datiCorse)
                     {
                         // IdAzienda becomes AziendaId, which ties each run to a company as well as
                         // to its line.
@@ -240,13 +239,13 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Linee";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
                     // The line list is deserialized with the DatiCorsa shape, and only Id,
                     // Denominazione and IdAzienda are copied into Linea.
-                    var framenti = await psp.Content.ReadFromJsonAsync<List<DatiCorsa>>();
-                    foreach (var f in framenti)
+                    var datiLinee = await risposta.Content.ReadFromJsonAsync<List<DatiCorsa>>();
+                    foreach (var f in datiLinee)
                     {
                         linee.Add(new Linea { Id = f.Id, Nome = f.Denominazione, IdAzienda = f.IdAzienda });
                     }
@@ -262,11 +261,11 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Poli";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
-                    var framenti = await psp.Content.ReadFromJsonAsync<List<DatiPolo>>();
-                    foreach (var f in framenti)
+                    var datiPoli = await risposta.Content.ReadFromJsonAsync<List<DatiPolo>>();
+                    foreach (var f in datiPoli)
                     {
                         poli.Add(new Polo { Id = f.Id, Descrizione = f.Denominazione, IdAzienda = f.AziendaId });
                     }
@@ -301,10 +300,10 @@ namespace AppControlloBiglietti.Service.Mock
             {
                 // The credentials go in the JSON body of a POST. A non-success status yields null
                 // rather than an exception.
-                HttpResponseMessage _response = await httpClient.PostAsJsonAsync(parametriApplicazione.GetApiBaseAddress() + "api/Login", login);
-                if (_response.IsSuccessStatusCode)
+                HttpResponseMessage risposta = await httpClient.PostAsJsonAsync(parametriApplicazione.GetApiBaseAddress() + "api/Login", login);
+                if (risposta.IsSuccessStatusCode)
                 {
-                    return await _response.Content.ReadFromJsonAsync<RisultatoLogin>();
+                    return await risposta.Content.ReadFromJsonAsync<RisultatoLogin>();
                 }
                 return null;
             }
@@ -316,11 +315,11 @@ namespace AppControlloBiglietti.Service.Mock
             using (HttpClient httpClient = GetHttpClient())
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Utente/UtenteCorrente";
-                var psp = await httpClient.GetAsync(uri);
-                if (psp.IsSuccessStatusCode)
+                var risposta = await httpClient.GetAsync(uri);
+                if (risposta.IsSuccessStatusCode)
                 {
                     // This describes the user whose token is currently stored.
-                    return await psp.Content.ReadFromJsonAsync<DatiUtente>();
+                    return await risposta.Content.ReadFromJsonAsync<DatiUtente>();
                 }
                 return null;
             }
@@ -333,8 +332,8 @@ namespace AppControlloBiglietti.Service.Mock
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Controllo";
                 // Only a success status counts as recorded.
-                var psp = await httpClient.PostAsJsonAsync(uri, controllo);
-                return psp.IsSuccessStatusCode;
+                var risposta = await httpClient.PostAsJsonAsync(uri, controllo);
+                return risposta.IsSuccessStatusCode;
             }
         }
 
@@ -344,7 +343,7 @@ namespace AppControlloBiglietti.Service.Mock
             {
                 string uri = parametriApplicazione.GetApiBaseAddress() + "api/Rapportini";
                 // The report goes with its detail lines; only a success status counts as sent.
-                var psp = await httpClient.PostAsJsonAsync(uri, new RapportinoApp
+                var risposta = await httpClient.PostAsJsonAsync(uri, new RapportinoApp
                 {
                     Id = rapportino.Id,
                     AziendaId = rapportino.AziendaId,
@@ -366,7 +365,7 @@ namespace AppControlloBiglietti.Service.Mock
                         CodiciBiglietti = d.CodiciBiglietti.Select(c => new BigliettoRapportinoDto { CodiceBiglietto = c.Numero, IdAzienda = c.IdAzienda, IdCorsa = c.IdCorsa, Validita = c.Validita }).ToList()
                     }).ToList()
                 });
-                return psp.IsSuccessStatusCode;
+                return risposta.IsSuccessStatusCode;
             }
         }
     }
