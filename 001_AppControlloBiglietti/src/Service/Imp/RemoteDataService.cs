@@ -1,5 +1,4 @@
 using AppControlloBiglietti.Models;
-using AppControlloBiglietti.Service;
 using AppControlloBiglietti.Shared.AppControlli;
 using AppControlloBiglietti.Shared.Applicazione;
 using AppControlloBiglietti.Shared.Configurazione;
@@ -14,7 +13,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -407,13 +405,12 @@ namespace AppControlloBiglietti.Service.Imp {
                     return null;
                 using (HttpClient httpClient = GetHttpClient()) {
                     string url = $"{parametriApplicazione.GetApiBaseAddress()}api/Login/RefreshToken";
-                    var responseExists = await httpClient.GetAsync(url);
-                    if (responseExists.StatusCode == System.Net.HttpStatusCode.Unauthorized) {
+                    var response = await httpClient.GetAsync(url);
+                    if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized) {
                         MessagingCenter.Send("RemoteRequest", "Unauthorized", "user");
                     }
-                    if (responseExists.IsSuccessStatusCode) {
-                        var str = await responseExists.Content.ReadAsStringAsync();
-                        var risposta = await responseExists.Content.ReadFromJsonAsync<RisultatoLogin>();
+                    if (response.IsSuccessStatusCode) {
+                        var risposta = await response.Content.ReadFromJsonAsync<RisultatoLogin>();
                         return risposta;
                     } else {
                         return null;
@@ -458,7 +455,6 @@ namespace AppControlloBiglietti.Service.Imp {
                     return false;
                 using (HttpClient httpClient = GetHttpClient()) {
                     string url = $"{parametriApplicazione.GetApiBaseAddress()}api/Controllo";
-                    var json = JsonSerializer.Serialize(controllo);
                     var response = await httpClient.PostAsJsonAsync(url, controllo);
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized) {
                         MessagingCenter.Send("RemoteRequest", "Unauthorized", "user");
@@ -507,7 +503,6 @@ namespace AppControlloBiglietti.Service.Imp {
                 };
                 using (HttpClient httpClient = GetHttpClient()) {
                     string url = $"{parametriApplicazione.GetApiBaseAddress()}api/Rapportini";
-                    var json = JsonSerializer.Serialize(dto);
                     var response = await httpClient.PostAsJsonAsync(url, dto);
                     response.EnsureSuccessStatusCode();
                 }
