@@ -2,7 +2,6 @@ using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Models;
 using AppControlloBiglietti.Models.Dto;
 using AppControlloBiglietti.Shared.AppControlli;
-using AppControlloBiglietti.Service.Imp;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -85,11 +84,11 @@ namespace AppControlloBiglietti.Service.Imp
         public async Task<SessioneDTO> GetSessioneCorrente(int UtenteId)
         {
             var repositorySessioni = await RepositorySessioni.Instance;
-            var tmp = (await repositorySessioni.GetAsync()).Where(sessione => sessione.SessioneAvviata == true && sessione.UtenteId == UtenteId).ToList();
+            var sessioniAvviate = (await repositorySessioni.GetAsync()).Where(sessione => sessione.SessioneAvviata == true && sessione.UtenteId == UtenteId).ToList();
 
             // When several started sessions exist for the user, the one with the highest Id counts
             // as current.
-            var sessioneDb = tmp.OrderByDescending(o => o.Id).FirstOrDefault();
+            var sessioneDb = sessioniAvviate.OrderByDescending(o => o.Id).FirstOrDefault();
             // With no started session, the caller gets an empty DTO, not null.
             SessioneDTO sessioneCorrente = new SessioneDTO();
             if (sessioneDb != null)
@@ -134,11 +133,11 @@ namespace AppControlloBiglietti.Service.Imp
             
             var listaSessioni = new List<SessioneDTO>();
             
-            var tmp = await repositorySessioni.GetAsync();
+            var sessioni = await repositorySessioni.GetAsync();
             
-            tmp = tmp.Where(sessione => !sessione.Sincronizzata).ToList();
+            sessioni = sessioni.Where(sessione => !sessione.Sincronizzata).ToList();
        
-            foreach (var sessione in tmp)
+            foreach (var sessione in sessioni)
             {
                 listaSessioni.Add(await ConvertiSessioneInDTO(sessione));
             }
@@ -213,10 +212,10 @@ namespace AppControlloBiglietti.Service.Imp
         public async Task TerminaSessione(int UtenteId)
         {
             var repositorySessioni = await RepositorySessioni.Instance;
-            var sessioneDB = (await repositorySessioni.GetAsync()).Where(sessione => sessione.SessioneAvviata == true && sessione.UtenteId == UtenteId).ToList();
-            if (sessioneDB == null) return;
+            var sessioniAvviate = (await repositorySessioni.GetAsync()).Where(sessione => sessione.SessioneAvviata == true && sessione.UtenteId == UtenteId).ToList();
+            if (sessioniAvviate == null) return;
 
-            foreach (var sessione in sessioneDB)
+            foreach (var sessione in sessioniAvviate)
             {
                 sessione.SessioneAvviata = false;
                 // Every started session of the user is closed with the same end time, not just the
@@ -307,20 +306,20 @@ namespace AppControlloBiglietti.Service.Imp
         public async Task<Authentication> GetAuthentication()
         {
             var repository = await RepositoryAuthentication.Instance;
-            var authenticazioni = await repository.GetAsync();
+            var autenticazioni = await repository.GetAsync();
             // Only rows still flagged as logged in count. Logged-out rows are kept in the table.
-            var authenticazione = authenticazioni.FirstOrDefault((o) => o.Loggato);
-            return authenticazione;
+            var autenticazione = autenticazioni.FirstOrDefault((o) => o.Loggato);
+            return autenticazione;
         }
 
         public async Task DeleteAuthentication()
         {
             var repository = await RepositoryAuthentication.Instance;
-            var authenticazione = (await repository.GetAsync()).FirstOrDefault((o) => o.Loggato);
-            if (authenticazione == null) return;
+            var autenticazione = (await repository.GetAsync()).FirstOrDefault((o) => o.Loggato);
+            if (autenticazione == null) return;
             // Logging out clears the flag and keeps the row.
-            authenticazione.Loggato = false;
-            await repository.SaveAsync(authenticazione);
+            autenticazione.Loggato = false;
+            await repository.SaveAsync(autenticazione);
         }
 
         public async Task<Frazione> EstraiFrazione(int idFrazione)
@@ -426,12 +425,12 @@ namespace AppControlloBiglietti.Service.Imp
                 {
                     var ListaBigliettiSessione = (await repositoryBiglietti.GetAsync()).Where((biglietto) => biglietto.SessioneId == sessione.Id).ToList();
                     // Tickets flagged Sincronizzato are the ones counted as transmitted.
-                    var ListaBigliettiNonTrasmessi = ListaBigliettiSessione.Where((biglietto) => biglietto.Sincronizzato == true).ToList();
-                    var ListaBigliettiNonvalidi = ListaBigliettiSessione.Where((biglietto) => biglietto.BigliettoValido == false).ToList();
-                    var ListaBigliettiValidiTmp = ListaBigliettiSessione.Where((biglietto) => biglietto.BigliettoValido == true).ToList();
-                    ListaBigliettiTrasmessi.AddRange(ListaBigliettiNonTrasmessi);
-                    ListaBigliettiValidi.AddRange(ListaBigliettiValidiTmp);
-                    ListaBigliettiNonValidi.AddRange(ListaBigliettiNonvalidi);
+                    var ListaBigliettiTrasmessiSessione = ListaBigliettiSessione.Where((biglietto) => biglietto.Sincronizzato == true).ToList();
+                    var ListaBigliettiNonValidiSessione = ListaBigliettiSessione.Where((biglietto) => biglietto.BigliettoValido == false).ToList();
+                    var ListaBigliettiValidiSessione = ListaBigliettiSessione.Where((biglietto) => biglietto.BigliettoValido == true).ToList();
+                    ListaBigliettiTrasmessi.AddRange(ListaBigliettiTrasmessiSessione);
+                    ListaBigliettiValidi.AddRange(ListaBigliettiValidiSessione);
+                    ListaBigliettiNonValidi.AddRange(ListaBigliettiNonValidiSessione);
                     ListaBiglietti.AddRange(ListaBigliettiSessione);
                 }
                 string stato = "parzialmente";
@@ -527,13 +526,13 @@ namespace AppControlloBiglietti.Service.Imp
 
             // Trip rows come first, then manual route rows.
             var observableRapportini = new ObservableCollection<DettaglioRapportinoDTO>();
-            foreach (var bk in bigliettiAutomatici)
+            foreach (var dettaglio in bigliettiAutomatici)
             {
-                observableRapportini.Add(bk);
+                observableRapportini.Add(dettaglio);
             }
-            foreach (var bk in bigliettiManuale)
+            foreach (var dettaglio in bigliettiManuale)
             {
-                observableRapportini.Add(bk);
+                observableRapportini.Add(dettaglio);
             }
             return observableRapportini;
         }
@@ -541,10 +540,10 @@ namespace AppControlloBiglietti.Service.Imp
         public async Task<bool> ExistPoli(int aziendaId)
         {
             var repositoryPoli = await RepositoryPoli.Instance;
-            var repositotyLinee = await RepositoryLinee.Instance;
+            var repositoryLinee = await RepositoryLinee.Instance;
 
             var poli = await repositoryPoli.GetAsync();
-            var linee = await repositotyLinee.GetAsync();
+            var linee = await repositoryLinee.GetAsync();
             // This is true only when the operator has at least one polo and at least one line of
             // any operator has a Codice.
             return poli != null && poli.Any(o => o.IdAzienda == aziendaId) && linee != null && linee.Any((l) => l.Codice != null);
