@@ -1,6 +1,7 @@
 using AppControlloBiglietti.Data;
 using AppControlloBiglietti.Models;
 using AppControlloBiglietti.Models.Dto;
+using AppControlloBiglietti.Shared.AppControlli;
 using AppControlloBiglietti.Shared.Controllo;
 using System;
 using System.Collections.Generic;
@@ -232,13 +233,13 @@ namespace AppControlloBiglietti.Service.Imp
                                                                       .Where(b => !b.Sincronizzato && b.SessioneId == biglietto.SessioneId && b.Id > biglietto.Id)
                                                                       .Count();
 
-                        if ((utente.Ruolo == 0) ||                      // se controllore, invia ogni biglietto
-                            (sessione.ComuneDiDiscesaId != 0) ||        // se biglietto della sessione disabilitata, invia tutto
-                            numeroControlliSessione == 0)               // se sessione disabilitata, invia l'ultimo biglietto, che ha 0 come ComuneDiDiscesaId
+                        if ((utente.Ruolo == (int)RuoliUtenteApp.Autista) ||  // se autista, invia ogni biglietto
+                            (sessione.ComuneDiDiscesaId != 0) ||              // se biglietto della sessione disabilitata, invia tutto
+                            numeroControlliSessione == 0)                     // se sessione disabilitata, invia l'ultimo biglietto, che ha 0 come ComuneDiDiscesaId
                         {
                             // The inspector's explicit outcome takes precedence. Otherwise the
-                            // outcome comes from whether Validita has a value. Role 0 sends no
-                            // session block.
+                            // outcome comes from whether Validita has a value. An Autista sends
+                            // no session block.
                             DettaglioControlloBiglietto controlloBiglietto = new DettaglioControlloBiglietto()
                             {
                                 CodiceBiglietto = biglietto.Numero,
@@ -250,7 +251,7 @@ namespace AppControlloBiglietti.Service.Imp
                                 Obliterato = biglietto.Obliterato,
                                 MotivazioneNonValido = biglietto.Validita,
                                 UtenteId = UtenteId,
-                                SessioneControllo = utente.Ruolo == 0 || sessione == null ? null : new SessioneControllo()
+                                SessioneControllo = utente.Ruolo == (int)RuoliUtenteApp.Autista || sessione == null ? null : new SessioneControllo()
                                 {
                                     SessioneId = sessione.GuidSessione,
                                     DataSalita = sessione.Inizio,
