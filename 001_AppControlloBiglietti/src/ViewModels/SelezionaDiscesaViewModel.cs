@@ -54,49 +54,49 @@ namespace AppControlloBiglietti.ViewModels
         public bool IsEnabledSelezionaFrazione
         {
             get => this._isEnabledSelezionaFrazione;
-            set => this.SetProperty<bool>(ref this._isEnabledSelezionaFrazione, value);
+            set => this.SetProperty(ref this._isEnabledSelezionaFrazione, value);
         }
 
         public bool IsEnabledSelezione
         {
             get => this._isEnabledSelezione;
-            set => this.SetProperty<bool>(ref this._isEnabledSelezione, value);
+            set => this.SetProperty(ref this._isEnabledSelezione, value);
         }
 
         public bool VisibilitaPrimoStep
         {
             get => this._visibilitaPrimoStep;
-            set => this.SetProperty<bool>(ref this._visibilitaPrimoStep, value);
+            set => this.SetProperty(ref this._visibilitaPrimoStep, value);
         }
 
         public bool VisibilitaSecondoStep
         {
             get => this._visibilitaSecondoStep;
-            set => this.SetProperty<bool>(ref this._visibilitaSecondoStep, value);
+            set => this.SetProperty(ref this._visibilitaSecondoStep, value);
         }
 
         public string ComuneDiPartenza
         {
             get => this.comuneDiPartenza;
-            set => this.SetProperty<string>(ref this.comuneDiPartenza, value);
+            set => this.SetProperty(ref this.comuneDiPartenza, value);
         }
 
         public string FrazioneDiPartenza
         {
             get => this.frazioneDiPartenza;
-            set => this.SetProperty<string>(ref this.frazioneDiPartenza, value);
+            set => this.SetProperty(ref this.frazioneDiPartenza, value);
         }
 
         public string NomeAzienda
         {
             get => this.nomeAzienda;
-            set => this.SetProperty<string>(ref this.nomeAzienda, value);
+            set => this.SetProperty(ref this.nomeAzienda, value);
         }
 
         public DateTime DataSelezionata
         {
             get => this.dataselezionata;
-            set => this.SetProperty<DateTime>(ref this.dataselezionata, value);
+            set => this.SetProperty(ref this.dataselezionata, value);
         }
 
         public string ComuniDiscesaText
@@ -116,32 +116,32 @@ namespace AppControlloBiglietti.ViewModels
             get => this.frazioniDiscesaText;
             set
             {
-                this.SetProperty<string>(ref this.frazioniDiscesaText, value);
+                this.SetProperty(ref this.frazioniDiscesaText, value);
                 this.VisibilitaPrimoStep = false;
             }
         }
         public ObservableCollection<string> ComuniDiscesa
         {
             get => this.comuniDiscesa;
-            set => this.SetProperty<ObservableCollection<string>>(ref this.comuniDiscesa, value);
+            set => this.SetProperty(ref this.comuniDiscesa, value);
         }
 
         public ObservableCollection<Comune> ListaComuniDiDiscesa
         {
             get => this.comuniDiDiscesa;
-            set => this.SetProperty<ObservableCollection<Comune>>(ref this.comuniDiDiscesa, value);
+            set => this.SetProperty(ref this.comuniDiDiscesa, value);
         }
 
         public ObservableCollection<string> FrazioniDiscesa
         {
             get => this.frazioniDiscesa;
-            set => this.SetProperty<ObservableCollection<string>>(ref this.frazioniDiscesa, value);
+            set => this.SetProperty(ref this.frazioniDiscesa, value);
         }
 
         public ObservableCollection<Frazione> ListaFrazioniDiDiscesa
         {
             get => this.frazioniDiDiscesa;
-            set => this.SetProperty<ObservableCollection<Frazione>>(ref this.frazioniDiDiscesa, value);
+            set => this.SetProperty(ref this.frazioniDiDiscesa, value);
         }
 
         public string ComuniDiscesaSelectedItem
@@ -152,14 +152,14 @@ namespace AppControlloBiglietti.ViewModels
                 // Any assignment, including null, enables confirm, so confirm can turn on before a
                 // town is matched.
                 this.IsEnabledSelezione = true;
-                this.SetProperty<string>(ref this.comuniDiscesaSelectedItem, value);
+                this.SetProperty(ref this.comuniDiscesaSelectedItem, value);
             }
         }
 
         public string FrazioniDiscesaSelectedItem
         {
             get => this.frazioniDiscesaSelectedItem;
-            set => this.SetProperty<string>(ref this.frazioniDiscesaSelectedItem, value);
+            set => this.SetProperty(ref this.frazioniDiscesaSelectedItem, value);
         }
 
         public SessioneDTO Sessione { get; set; } = new SessioneDTO();
@@ -272,8 +272,8 @@ namespace AppControlloBiglietti.ViewModels
                 {
                     // An empty filter fetches all hamlets of the town only to decide whether the
                     // hamlet field should be enabled.
-                    ObservableCollection<Frazione> source = await this.applicationContext.GetFrazioniDiSalita(this.Sessione.ComuneDiDiscesa.Id, "");
-                    this.IsEnabledSelezionaFrazione = source.Any<Frazione>();
+                    ObservableCollection<Frazione> frazioni = await this.applicationContext.GetFrazioniDiSalita(this.Sessione.ComuneDiDiscesa.Id, "");
+                    this.IsEnabledSelezionaFrazione = frazioni.Any();
                 }
             }
         }
