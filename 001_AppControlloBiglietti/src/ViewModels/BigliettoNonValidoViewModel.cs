@@ -180,7 +180,7 @@ namespace AppControlloBiglietti.ViewModels
 
                 // Depends only on whether an outcome exists, not on the inspector name. It can
                 // therefore be true while the name-and-outcome block below is skipped.
-                VisualizzaControllore = Biglietto.EsitoControlloControllore != null ? true : false;
+                VisualizzaControllore = Biglietto.EsitoControlloControllore != null;
                 if (!string.IsNullOrWhiteSpace(Biglietto.Controllore) && Biglietto.EsitoControlloControllore != null)
                 {
                     ControllatoDa = Biglietto.Controllore;

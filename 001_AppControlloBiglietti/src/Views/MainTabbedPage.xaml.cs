@@ -121,10 +121,10 @@ namespace AppControlloBiglietti.Views
                         // Adding and then removing a hidden empty page makes the tab bar redraw,
                         // so the new IsEnabled state of the Termina tab shows. Setting the
                         // property alone does not update the bar.
-                        var a = new Page();
-                        a.IsVisible = false;
-                        Children.Add(a);
-                        Children.Remove(a);
+                        var schedaFittizia = new Page();
+                        schedaFittizia.IsVisible = false;
+                        Children.Add(schedaFittizia);
+                        Children.Remove(schedaFittizia);
                         //questo è un aggiunta pensata per il force start della seconda pagina,
                         //mandando il messaggio force avvisa la app di accedere alla lettura del NFC senza pressione sulla terza scheda
                         //questa lettura non provoca problemi a causa del tipo di lettore che viene utilizzato
@@ -147,10 +147,10 @@ namespace AppControlloBiglietti.Views
                             {
                                 enableTer = false;
                                 Children[3].SetValue(IsEnabledProperty, false);
-                                var a = new Page();
-                                a.IsVisible = false;
-                                Children.Add(a);
-                                Children.Remove(a);
+                                var schedaFittizia = new Page();
+                                schedaFittizia.IsVisible = false;
+                                Children.Add(schedaFittizia);
+                                Children.Remove(schedaFittizia);
                             }
                     }
                 );

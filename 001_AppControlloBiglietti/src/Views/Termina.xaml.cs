@@ -18,7 +18,6 @@ namespace AppControlloBiglietti.Views
 
         private void VisualElement_OnFocused(object sender, FocusEventArgs e)
         {
-            bool IsFocused = e.IsFocused;
         }
     }
 }

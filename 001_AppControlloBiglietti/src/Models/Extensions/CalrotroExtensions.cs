@@ -1,7 +1,6 @@
 using AppControlloBiglietti.Shared.Configurazione;
 using AppControlloBiglietti.Shared.Controllo;
 using System;
-using System.Net.WebSockets;
 
 namespace AppControlloBiglietti.Models.Extensions
 {
